@@ -1,0 +1,12 @@
+namespace Valsanix.Report.Models.Libraries
+{
+    public class LibraryCreate
+    {
+        public LibraryCreate()
+        {
+            Library = new LibraryFile();
+        }
+
+        public LibraryFile Library { get; set; }
+    }
+}

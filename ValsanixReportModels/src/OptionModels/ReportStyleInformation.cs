@@ -1,0 +1,7 @@
+namespace Valsanix.Report.Models.OptionModels
+{
+    public class ReportStyleInformation
+    {
+        public string DefaultStyleFile { get; set; }
+    }
+}
