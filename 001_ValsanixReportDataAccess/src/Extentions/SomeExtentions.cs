@@ -93,7 +93,7 @@ namespace Valsanix.Report.DataAccess.Extentions
             }
         }
 
-        public static async Task<SqlObjectList> GetDatabaseNamesAsync(string connectionString, CancellationToken token)
+        public static async Task<SqlObjectList> GetDatabaseNamesAsync(this string connectionString, CancellationToken token)
         {
             try
             {

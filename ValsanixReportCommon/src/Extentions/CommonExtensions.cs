@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
@@ -59,6 +60,16 @@ namespace Valsanix.Report.Common.Extentions
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The member's [Description] text, or its name when it has none.
+        /// </summary>
+        public static string GetEnumDescription(this Enum value)
+        {
+            var member = value.GetType().GetField(value.ToString());
+            var attribute = member == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(member, typeof(DescriptionAttribute));
+            return attribute?.Description ?? value.ToString();
         }
     }
 }
