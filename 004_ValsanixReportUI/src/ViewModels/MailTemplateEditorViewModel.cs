@@ -106,7 +106,7 @@ namespace Valsanix.Report.UI.ViewModels
         {
             if (IsCancelled || MailTemplateCreate.MailTemplate.IsValid) return;
 
-            MessageDialogResult result = _dialogService.ShowYesNoDialog("MailTemplateEditorViewModel_OnClosing_Question_Exit_T".GetLocalizedValue<string>(),
+            MessageDialogResult result = _dialogService.ShowYesNoDialog("MailTemplateEditorViewModel_OnClosing_Question_Exit_Title".GetLocalizedValue<string>(),
                 "MailTemplateEditorViewModel_OnClosing_Question_Exit_Message".GetLocalizedValue<string>(), MessageDialogType.Warning);
 
             if (result == MessageDialogResult.Yes) IsCancelled = true;

@@ -367,7 +367,7 @@ namespace Valsanix.Report.UI.ViewModels
 
             if (errors.Length > 0)
             {
-                _dialogService.ShowError(LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_ExportReports_Error_Title"), errors.ToString());
+                _dialogService.ShowError(LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_ExportReports_Error_Message_Title"), errors.ToString());
             }
             else
             {
