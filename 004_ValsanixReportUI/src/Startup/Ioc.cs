@@ -21,7 +21,7 @@ using System.Windows;
 
 namespace Valsanix.Report.UI.Startup
 {
-    public static class Ioc
+    public static partial class Ioc
     {
         #region Public Methods
 
@@ -38,47 +38,16 @@ namespace Valsanix.Report.UI.Startup
         {
             var builder = new ContainerBuilder();
 
-            // Modules register first, so a later RegisterType for the same service overrides
-            // theirs, as Autofac uses the last registration by default.
-            builder.RegisterModule<CommomIocModule>();
-            builder.RegisterModule(new DataAccessIocModule(applicationDataPath));
-            builder.RegisterModule<MahAppExtentionsIocModule>();
-            builder.RegisterModule<LanguagesIocModule>();
-            builder.RegisterModule<EmailManagerIocModule>();
-
-            // The event aggregator must be a single instance, or publishers and subscribers would
-            // get separate aggregators and never see each other's events.
-            builder.RegisterType<EventAggregator>().As<IEventAggregator>().SingleInstance();
-            builder.RegisterType<DispatchService>().As<IDispatchService>().SingleInstance();
-            builder.RegisterType<DialogService>().As<IDialogService>();
-            builder.RegisterType<SqlViewService>().As<ISqlViewService>();
-            builder.RegisterType<IocService>().As<IIocService>().SingleInstance();
-            // Without SingleInstance each resolve gets a new instance; this applies to the
-            // configuration, dialog and report services here and to every window and view model
-            // below.
-            builder.RegisterType<ConfigurationDataFileService>().As<IConfigurationDataFileService>();
-            builder.RegisterType<ReportManipulationService>().As<IReportManipulationService>();
-            builder.RegisterType<DatabaseReportService>().As<IDatabaseReportService>();
-            builder.RegisterType<OptionsDataService>().As<IOptionsDataService>().SingleInstance();
-            builder.RegisterType<LibraryDataService>().As<ILibraryFileDataService>().SingleInstance();
-            builder.RegisterType<ThemeService>().As<IThemeService>().SingleInstance();
-            // SingleInstance is called twice; the second call has the same effect as the first.
-            builder.RegisterType<LanguageService>().As<ILanguageService>().SingleInstance().SingleInstance();
+            RegisterServices(builder, applicationDataPath);
+            RegisterViewModels(builder);
 
             builder.RegisterType<MainWindow>().As<IMainWindow>();
-            builder.RegisterType<MainViewModel>().As<IMainViewModel>();
             builder.RegisterType<UcMainMenu>().As<IUcMainMenu>();
-            builder.RegisterType<MainMenuViewModel>().As<IMainMenuViewModel>();
             builder.RegisterType<UcLibrariesViewer>().As<IUcLibrariesViewer>();
-            builder.RegisterType<LibrariesViewerViewerViewModel>().As<ILibrariesViewerViewModel>();
             builder.RegisterType<UcNewReportViewer>().As<IUcNewReportViewer>();
-            builder.RegisterType<ReportCreateViewModel>().As<IReportCreateViewModel>();
             builder.RegisterType<UcOptions>().As<IUcOptions>();
-            builder.RegisterType<OptionsViewModel>().As<IOptionsViewModel>();
             builder.RegisterType<UcImport>().As<IUcImport>();
-            builder.RegisterType<ReportImportViewModel>().As<IReportImportViewModel>();
             builder.RegisterType<UcWizard>().As<IUcWizard>();
-            builder.RegisterType<WizardViewModel>().As<IWizardViewModel>();
             // Both wizard pages register as IWizardPage, so resolving IEnumerable<IWizardPage>
             // yields both, while a single IWizardPage yields the last one, UcWizTheme.
             builder.RegisterType<UcWizLanguage>().As<IWizardPage>();
@@ -86,27 +55,16 @@ namespace Valsanix.Report.UI.Startup
             builder.RegisterType<UcThemeSelector>().As<IUcThemeSelector>();
             builder.RegisterType<WinLibrarySelector>().As<IWinLibrarySelector>();
             builder.RegisterType<WinCreateLibrary>().As<IWinCreateLibrary>();
-            builder.RegisterType<LibraryCreateViewModel>().As<ILibraryCreateViewModel>();
             builder.RegisterType<WinReportExporter>().As<IWinReportExporter>();
-            builder.RegisterType<ReportExportViewModel>().As<IReportExportViewModel>();
             builder.RegisterType<WinConnectionStringCreate>().As<IWinConnectionStringCreate>();
-            builder.RegisterType<ConnectionStringCreateViewModel>().As<IConnectionStringCreateViewModel>();
 
-            builder.RegisterType<StimulsoftReportDesignerViewModel>().As<IStimulsoftReportDesignerViewModel>();
             builder.RegisterType<UcStimulsoftReportDesigner>().As<IUcStimulsoftReportDesigner>();
-            builder.RegisterType<StimulsoftReportViewerViewModel>().As<IStimulsoftReportViewerViewModel>();
             builder.RegisterType<UcStimulsoftReportViewer>().As<IUcStimulsoftReportViewer>();
-            builder.RegisterType<ReportPrintingViewModel>().As<IReportPrintingViewModel>();
             builder.RegisterType<WinReportPrint>().As<IWinReportPrint>();
-            builder.RegisterType<ReportEditorViewModel>().As<IReportEditorViewModel>();
             builder.RegisterType<WinReportEditor>().As<IWinReportEditor>();
-            builder.RegisterType<MailHostConfigurationViewModel>().As<IMailHostConfigurationViewModel>();
             builder.RegisterType<WinMailHostConfigurationEditor>().As<IWinMailHostConfigurationEditor>();
-            builder.RegisterType<MailEnvelopCreateViewModel>().As<IMailEnvelopCreateViewModel>();
             builder.RegisterType<WinMailEnvelopEditor>().As<IWinMailEnvelopEditor>();
-            builder.RegisterType<MailTemplateEditorViewModel>().As<IMailTemplateEditorViewModel>();
             builder.RegisterType<WinMailTemplateEditor>().As<IWinMailTemplateEditor>();
-            builder.RegisterType<ReportBulkMailerViewModel>().As<IReportBulkMailerViewModel>();
             builder.RegisterType<WinReportBulkMailer>().As<IWinReportBulkMailer>();
             builder.RegisterType<WinReportDuplicate>().As<IWinReportDuplicate>();
             builder.RegisterType<UcHelpViewer>().As<IUcHelpViewer>();

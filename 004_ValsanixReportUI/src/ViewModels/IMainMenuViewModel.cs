@@ -7,7 +7,7 @@ namespace Valsanix.Report.UI.ViewModels
     /// <summary>
     /// Contract for the application menu.
     /// </summary>
-    public interface IMainMenuViewModel : IViewModel
+    public partial interface IMainMenuViewModel : IViewModel
     {
         bool IsLibraryOpened { get; set; }
 

@@ -19,13 +19,8 @@ using Valsanix.Report.UI.Views.Menus.Options;
 
 namespace Valsanix.Report.UI.ViewModels
 {
-    public interface IMainMenuViewModel : IViewModel
+    public partial interface IMainMenuViewModel : IViewModel
     {
-        IView CurrentMenuTransitionControl { get; set; }
-
-        bool ReportNeedSaving { get; set; }
-
-        bool IsDesignerOpened { get; set; }
     }
     /// <summary>
     /// The View Model for the Menu as a whole

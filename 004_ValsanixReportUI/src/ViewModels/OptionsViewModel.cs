@@ -916,7 +916,7 @@ namespace Valsanix.Report.UI.ViewModels
             // cleared on apply.
             Options.GeneralOptions.SymmertyRepository.PropertyChanged += (sender, args) =>
             {
-                if (args.PropertyName == nameof(ValsanixConnectionWrapper.IsUsed))
+                if (args.PropertyName == nameof(SymmertyRepositoryWrapper.IsUsed))
                     if (!Options.GeneralOptions.SymmertyRepository.IsUsed)
                         Options.GeneralOptions.SymmertyRepository.Server = null;
             };

@@ -31,7 +31,7 @@ namespace Valsanix.Report.UI.ViewModels
         private readonly IEventAggregator _eventAggregator;
         private readonly ILanguageService _languageService;
         private readonly IConfigurationDataFileService _configurationDataFileService;
-        private readonly Logger.ILogger _log;
+        private readonly Common.Logger.ILogger _log;
         private readonly Dictionary<int, Func<IWizardPage>> _pages;
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Valsanix.Report.UI.ViewModels
             ILanguageService languageService,
             IConfigurationDataFileService configurationDataFileService,
             IIocService iocService,
-            Logger.ILogger log)
+            Common.Logger.ILogger log)
         {
             _dialogService = dialogService;
             _libraryDataService = libraryDataService;

@@ -1,0 +1,9 @@
+namespace Valsanix.Report.UI.ViewModels.Base
+{
+    /// <summary>
+    /// Marks a class that a view takes as its DataContext.
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
