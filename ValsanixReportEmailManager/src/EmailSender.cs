@@ -43,7 +43,7 @@ namespace Valsanix.Report.EmailManager
             {
                 From = new MailAddress(envelop.HostConfiguration.From),
                 Subject = envelop.Message.Subject,
-                Body = envelop.Message.Body,
+                Body = envelop.Message.Body ?? string.Empty,
                 IsBodyHtml = envelop.MessageConfiguration.HtmlBody
             };
 
