@@ -1,0 +1,62 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using Valsanix.Report.ModelWrappers;
+using Valsanix.Report.UI.Events;
+using Valsanix.Report.UI.ViewModels;
+
+namespace Valsanix.Report.UI.Views.DialogBoxes
+{
+    public partial class WinReportEditor : Window, IWinReportEditor
+    {
+        private IReportEditorViewModel _viewModel;
+
+        public WinReportEditor()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Shows the dialog over the main window until the view model publishes CloseReportEditorEvent.
+        /// </summary>
+        public bool? ShowDialog(IReportEditorViewModel viewModel)
+        {
+            _viewModel = viewModel;
+            DataContext = viewModel;
+            Owner = Application.Current.MainWindow;
+            viewModel.EventAggregator.GetEvent<CloseReportEditorEvent>().Subscribe(OnCloseRequested);
+            return ShowDialog();
+        }
+
+        /// <summary>
+        /// The swap command takes the row's id and the chosen source's id together; the row id
+        /// sits in the button's Tag.
+        /// </summary>
+        private void OnSwapClick(object sender, RoutedEventArgs e)
+        {
+            var button = (Button)sender;
+            var swap = (NamedCommandViewModel)button.DataContext;
+            var parameter = new[] { button.Tag, swap.Id };
+            if (swap.Command.CanExecute(parameter))
+                swap.Command.Execute(parameter);
+        }
+
+        private void OnCloseRequested(bool close)
+        {
+            Close();
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            _viewModel?.OnClosing(e);
+            base.OnClosing(e);
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            _viewModel?.EventAggregator.GetEvent<CloseReportEditorEvent>().Unsubscribe(OnCloseRequested);
+            base.OnClosed(e);
+        }
+    }
+}
