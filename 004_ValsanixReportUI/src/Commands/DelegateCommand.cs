@@ -1,12 +1,14 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Input;
 
 namespace Valsanix.Report.UI.Commands
 {
     /// <summary>
-    /// Runs a delegate as a command. CanExecuteChanged is raised only through
-    /// RaiseCanExecuteChanged, so the command names no WPF type.
+    /// Runs a delegate as a command. CanExecuteChanged is raised through RaiseCanExecuteChanged,
+    /// and for bound WPF controls also whenever WPF's command manager suggests a requery; the WPF
+    /// type is named only in a method that a subscribing control calls.
     /// </summary>
     public class DelegateCommand : ICommand
     {
@@ -26,7 +28,21 @@ namespace Valsanix.Report.UI.Commands
             _synchronizationContext = SynchronizationContext.Current;
         }
 
-        public event EventHandler CanExecuteChanged;
+        private EventHandler _canExecuteChanged;
+
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                _canExecuteChanged += value;
+                RequerySuggested(value, true);
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                RequerySuggested(value, false);
+            }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -41,9 +57,18 @@ namespace Valsanix.Report.UI.Commands
         public void RaiseCanExecuteChanged()
         {
             if (_synchronizationContext != null && _synchronizationContext != SynchronizationContext.Current)
-                _synchronizationContext.Post(o => CanExecuteChanged?.Invoke(this, EventArgs.Empty), null);
+                _synchronizationContext.Post(o => _canExecuteChanged?.Invoke(this, EventArgs.Empty), null);
             else
-                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+                _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RequerySuggested(EventHandler handler, bool add)
+        {
+            if (add)
+                CommandManager.RequerySuggested += handler;
+            else
+                CommandManager.RequerySuggested -= handler;
         }
     }
 }
