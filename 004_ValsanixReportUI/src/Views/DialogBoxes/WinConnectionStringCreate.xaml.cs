@@ -1,7 +1,6 @@
-using System;
-using System.ComponentModel;
 using System.Windows;
 using Valsanix.Report.UI.Events;
+using Valsanix.Report.UI.Extentions;
 using Valsanix.Report.UI.ViewModels;
 
 namespace Valsanix.Report.UI.Views.DialogBoxes
@@ -21,11 +20,8 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         public bool? ShowDialog(IConnectionStringCreateViewModel viewModel)
         {
             _viewModel = viewModel;
-            DataContext = viewModel;
-            Owner = Application.Current.MainWindow;
-            viewModel.EventAggregator.GetEvent<CloseConnectionStringCreatorEvent>().Subscribe(OnCloseRequested);
             PasswordInput.Password = viewModel.ConnectionSettings?.Password ?? string.Empty;
-            return ShowDialog();
+            return this.ShowDialogUntil<CloseConnectionStringCreatorEvent>(viewModel, viewModel.EventAggregator, viewModel.OnClosing);
         }
 
         /// <summary>
@@ -35,23 +31,6 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         {
             if (_viewModel?.ConnectionSettings != null)
                 _viewModel.ConnectionSettings.Password = PasswordInput.Password;
-        }
-
-        private void OnCloseRequested(bool close)
-        {
-            Close();
-        }
-
-        protected override void OnClosing(CancelEventArgs e)
-        {
-            _viewModel?.OnClosing(e);
-            base.OnClosing(e);
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            _viewModel?.EventAggregator.GetEvent<CloseConnectionStringCreatorEvent>().Unsubscribe(OnCloseRequested);
-            base.OnClosed(e);
         }
     }
 }

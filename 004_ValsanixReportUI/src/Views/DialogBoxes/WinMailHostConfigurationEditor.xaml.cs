@@ -1,7 +1,6 @@
-using System;
-using System.ComponentModel;
 using System.Windows;
 using Valsanix.Report.UI.Events;
+using Valsanix.Report.UI.Extentions;
 using Valsanix.Report.UI.ViewModels;
 
 namespace Valsanix.Report.UI.Views.DialogBoxes
@@ -21,11 +20,8 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         public bool ShowDialog(IMailHostConfigurationViewModel viewModel)
         {
             _viewModel = viewModel;
-            DataContext = viewModel;
-            Owner = Application.Current.MainWindow;
-            viewModel.EventAggregator.GetEvent<MailHostConfigurationCreatorCloseEvent>().Subscribe(OnCloseRequested);
             PasswordInput.Password = viewModel.MailHostConfiguration?.UserCredentials.Password ?? string.Empty;
-            ShowDialog();
+            this.ShowDialogUntil<MailHostConfigurationCreatorCloseEvent>(viewModel, viewModel.EventAggregator, viewModel.OnClosing);
             // True tells the caller the editor was cancelled.
             return viewModel.IsCancelled;
         }
@@ -37,23 +33,6 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         {
             if (_viewModel?.MailHostConfiguration != null)
                 _viewModel.MailHostConfiguration.UserCredentials.Password = PasswordInput.Password;
-        }
-
-        private void OnCloseRequested(bool close)
-        {
-            Close();
-        }
-
-        protected override void OnClosing(CancelEventArgs e)
-        {
-            _viewModel?.OnClosing(e);
-            base.OnClosing(e);
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            _viewModel?.EventAggregator.GetEvent<MailHostConfigurationCreatorCloseEvent>().Unsubscribe(OnCloseRequested);
-            base.OnClosed(e);
         }
     }
 }

@@ -1,15 +1,12 @@
-using System;
-using System.ComponentModel;
 using System.Windows;
 using Valsanix.Report.UI.Events;
+using Valsanix.Report.UI.Extentions;
 using Valsanix.Report.UI.ViewModels;
 
 namespace Valsanix.Report.UI.Views.DialogBoxes
 {
     public partial class WinMailTemplateEditor : Window, IWinMailTemplateEditor
     {
-        private IMailTemplateEditorViewModel _viewModel;
-
         public WinMailTemplateEditor()
         {
             InitializeComponent();
@@ -20,30 +17,9 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         /// </summary>
         public bool ShowDialog(IMailTemplateEditorViewModel viewModel)
         {
-            _viewModel = viewModel;
-            DataContext = viewModel;
-            Owner = Application.Current.MainWindow;
-            viewModel.EventAggregator.GetEvent<MailTemplateEditorCloseEvent>().Subscribe(OnCloseRequested);
-            ShowDialog();
+            this.ShowDialogUntil<MailTemplateEditorCloseEvent>(viewModel, viewModel.EventAggregator, viewModel.OnClosing);
             // True tells the caller the editor was cancelled.
             return viewModel.IsCancelled;
-        }
-
-        private void OnCloseRequested(bool close)
-        {
-            Close();
-        }
-
-        protected override void OnClosing(CancelEventArgs e)
-        {
-            _viewModel?.OnClosing(e);
-            base.OnClosing(e);
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            _viewModel?.EventAggregator.GetEvent<MailTemplateEditorCloseEvent>().Unsubscribe(OnCloseRequested);
-            base.OnClosed(e);
         }
     }
 }

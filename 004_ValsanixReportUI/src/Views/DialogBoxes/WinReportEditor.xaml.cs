@@ -1,17 +1,14 @@
-using System;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Valsanix.Report.ModelWrappers;
 using Valsanix.Report.UI.Events;
+using Valsanix.Report.UI.Extentions;
 using Valsanix.Report.UI.ViewModels;
 
 namespace Valsanix.Report.UI.Views.DialogBoxes
 {
     public partial class WinReportEditor : Window, IWinReportEditor
     {
-        private IReportEditorViewModel _viewModel;
-
         public WinReportEditor()
         {
             InitializeComponent();
@@ -22,11 +19,7 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         /// </summary>
         public bool? ShowDialog(IReportEditorViewModel viewModel)
         {
-            _viewModel = viewModel;
-            DataContext = viewModel;
-            Owner = Application.Current.MainWindow;
-            viewModel.EventAggregator.GetEvent<CloseReportEditorEvent>().Subscribe(OnCloseRequested);
-            return ShowDialog();
+            return this.ShowDialogUntil<CloseReportEditorEvent>(viewModel, viewModel.EventAggregator, viewModel.OnClosing);
         }
 
         /// <summary>
@@ -40,23 +33,6 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
             var parameter = new[] { button.Tag, swap.Id };
             if (swap.Command.CanExecute(parameter))
                 swap.Command.Execute(parameter);
-        }
-
-        private void OnCloseRequested(bool close)
-        {
-            Close();
-        }
-
-        protected override void OnClosing(CancelEventArgs e)
-        {
-            _viewModel?.OnClosing(e);
-            base.OnClosing(e);
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            _viewModel?.EventAggregator.GetEvent<CloseReportEditorEvent>().Unsubscribe(OnCloseRequested);
-            base.OnClosed(e);
         }
     }
 }

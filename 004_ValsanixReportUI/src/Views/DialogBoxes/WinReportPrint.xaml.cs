@@ -1,7 +1,6 @@
-using System;
-using System.ComponentModel;
 using System.Windows;
 using Valsanix.Report.UI.Events;
+using Valsanix.Report.UI.Extentions;
 using Valsanix.Report.UI.ViewModels;
 
 namespace Valsanix.Report.UI.Views.DialogBoxes
@@ -26,27 +25,7 @@ namespace Valsanix.Report.UI.Views.DialogBoxes
         public bool? ShowDialog(IReportPrintingViewModel viewModel)
         {
             _viewModel = viewModel;
-            DataContext = viewModel;
-            Owner = Application.Current.MainWindow;
-            viewModel.EventAggregator.GetEvent<ClosePrinterEvent>().Subscribe(OnCloseRequested);
-            return ShowDialog();
-        }
-
-        private void OnCloseRequested(bool close)
-        {
-            Close();
-        }
-
-        protected override void OnClosing(CancelEventArgs e)
-        {
-            _viewModel?.OnClosing(e);
-            base.OnClosing(e);
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            _viewModel?.EventAggregator.GetEvent<ClosePrinterEvent>().Unsubscribe(OnCloseRequested);
-            base.OnClosed(e);
+            return this.ShowDialogUntil<ClosePrinterEvent>(viewModel, viewModel.EventAggregator, viewModel.OnClosing);
         }
     }
 }
