@@ -10,6 +10,7 @@ namespace Valsanix.Report.Models.Emails
     {
         public MailHostConfiguration()
         {
+            Id = Guid.NewGuid();
             UserCredentials = new MailUserCredentials();
         }
 

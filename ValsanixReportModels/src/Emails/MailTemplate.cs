@@ -9,6 +9,7 @@ namespace Valsanix.Report.Models.Emails
     {
         public MailTemplate()
         {
+            Id = Guid.NewGuid();
             MailMessage = new MailMessage();
         }
 
