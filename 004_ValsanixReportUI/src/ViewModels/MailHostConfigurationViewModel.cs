@@ -225,6 +225,8 @@ namespace Valsanix.Report.UI.ViewModels
                     // A size of zero or below from the server is stored as 0. A failed connection
                     // leaves MaxSize unchanged.
                     MailHostConfiguration.MaxSize = maxSize > 0 ? maxSize : 0;
+                    // Writing MaxSize counts as an edit, which clears the test flags.
+                    HasPassedConnectionTest = true;
                 }
             }
             catch (Exception ex)

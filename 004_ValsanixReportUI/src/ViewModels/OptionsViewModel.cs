@@ -105,8 +105,8 @@ namespace Valsanix.Report.UI.ViewModels
 
         /// <summary>
         /// Handles LibraryCreatorCreateEvent. A library whose id is already in the list is not
-        /// added twice, and a null item adds nothing. The event is published in every case, with
-        /// null when nothing was added.
+        /// added twice, and a null item adds nothing. LibraryDeletedEvent is published in every
+        /// case with null, so its subscribers only refresh and none removes the new library.
         /// </summary>
         private void OnLibraryCreated(LibraryListItem libraryListItem)
         {
@@ -120,7 +120,7 @@ namespace Valsanix.Report.UI.ViewModels
             // Accepting here keeps the library created by the creator out of AddedItems, so the
             // next apply does not write it again.
             Options.LibraryOptions.Libraries.AcceptChanges();
-            _eventAggregator.GetEvent<LibraryDeletedEvent>().Publish(newLibrary);
+            _eventAggregator.GetEvent<LibraryDeletedEvent>().Publish(null);
         }
 
         /// <summary>
