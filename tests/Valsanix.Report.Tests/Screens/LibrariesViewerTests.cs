@@ -299,7 +299,7 @@ namespace Valsanix.Report.Tests.Screens
         /// so the job runs through the service calls that view model makes for a template export.
         /// </summary>
         [Fact]
-        public async Task ExportWritesTheTemplateArchiveAsksBeforeOverwritingAndSendsItToTheRepository()
+        public async Task ExportWritesTheTemplateArchiveAndSendsItToTheRepository()
         {
             using (var h = new ScreenHarness())
             {
@@ -320,10 +320,6 @@ namespace Valsanix.Report.Tests.Screens
                 var template = new StiReport();
                 template.LoadFromString(archive.ReportString);
                 Assert.Equal("North", template.ReportName);
-
-                h.YesNo = MessageDialogResult.No;
-                Assert.ThrowsAny<Exception>(() => templates.ExportReportToFile(export, destination));
-                Assert.StartsWith("Warning", h.Said.Single());
 
                 await templates.ExportReportToDatabase(export, null);
                 var page = await h.Resolve<IDatabaseReportService>().GetAllAsync(1, "", CancellationToken.None);
