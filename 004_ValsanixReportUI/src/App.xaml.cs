@@ -35,6 +35,7 @@ namespace Valsanix.Report.UI
             var options = Ioc.Container.Resolve<IOptionsDataService>().Options;
             Ioc.Container.Resolve<ILanguageService>().SetCulture(options.GeneralOptions.CultureInformation.Name);
             Ioc.Container.Resolve<IThemeService>().ChangeAppTheme(options.ColorSchemeOptions);
+            StiOptionsStartup.SetStiTheme(options.ColorSchemeOptions.DefaultAccent);
 
             var eventAggregator = Ioc.Container.Resolve<IEventAggregator>();
             eventAggregator.GetEvent<CloseApplicationEvent>().Subscribe(OnCloseApplication);
