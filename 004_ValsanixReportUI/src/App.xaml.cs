@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows;
+using System.Windows.Media;
 using Autofac;
+using MahApps.Metro;
 using Prism.Events;
 using Valsanix.Report.UI.Events;
 using Valsanix.Report.UI.Services;
@@ -33,6 +36,8 @@ namespace Valsanix.Report.UI
             this.SetStiOptions(Ioc.Container.Resolve<IConfigurationDataFileService>());
 
             var options = Ioc.Container.Resolve<IOptionsDataService>().Options;
+            // Each change of theme or accent, the saved one below included, reaches the windows.
+            ThemeManager.IsThemeChanged += (sender, args) => ApplyStyle(args.AppTheme.Resources, args.Accent.Resources);
             Ioc.Container.Resolve<ILanguageService>().SetCulture(options.GeneralOptions.CultureInformation.Name);
             Ioc.Container.Resolve<IThemeService>().ChangeAppTheme(options.ColorSchemeOptions);
             StiOptionsStartup.SetStiTheme(options.ColorSchemeOptions.DefaultAccent);
@@ -44,6 +49,18 @@ namespace Valsanix.Report.UI
             MainWindow = (Window)mainWindow;
             mainWindow.Show();
             eventAggregator.GetEvent<ApplicationLoadedEvent>().Publish(true);
+        }
+
+        /// <summary>
+        /// Puts each colour of the style into the application's resources as a brush named after it
+        /// plus "Brush" (WhiteColorBrush, BlackColorBrush, AccentColorBrush, ...), which the windows
+        /// take as DynamicResource.
+        /// </summary>
+        private void ApplyStyle(params IReadOnlyDictionary<string, string>[] colours)
+        {
+            foreach (var colour in colours)
+            foreach (var pair in colour)
+                Resources[pair.Key + "Brush"] = new SolidColorBrush((Color)ColorConverter.ConvertFromString(pair.Value));
         }
 
         private void OnCloseApplication(bool close)
