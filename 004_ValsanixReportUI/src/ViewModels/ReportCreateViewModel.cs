@@ -146,6 +146,7 @@ namespace Valsanix.Report.UI.ViewModels
             LibraryFile library = _libraryDataService.GetById(NewReportCreate.SelectedLibrary.Id);
             NewReportCreate.ReportInformation.Id = library.CreateNewReportId();
             NewReportCreate.ReportInformation.LibraryId = library.Id;
+            NewReportCreate.ReportInformation.CreatedDate = DateTime.Now;
             // Accepting data source changes first makes the later AcceptChanges calls start from a
             // committed state, so the selection copied into the report is not treated as pending
             // edits.

@@ -155,6 +155,7 @@ namespace Valsanix.Report.UI.ViewModels
                 {
                     Reports.ToList().ForEach(r =>
                         {
+                            EventHandler printed = (sender, args) => r.IsPrinted = true;
                             try
                             {
                                 r.IsPrinting = true;
@@ -162,11 +163,8 @@ namespace Valsanix.Report.UI.ViewModels
                                 r.Message = "General_Printing".GetLocalizedValue<string>();
 
                                 // ReportPrinted is a global Stimulsoft event and is not tied to
-                                // this report.
-                                StiOptions.Engine.GlobalEvents.ReportPrinted += (sender, args) =>
-                                {
-                                    r.IsPrinted = true;
-                                };
+                                // this report, so the handler is attached only while it prints.
+                                StiOptions.Engine.GlobalEvents.ReportPrinted += printed;
 
                                 _reportManipulationService.PrintReport(r.ReportInformation.Model, PrinterSettings);
                                 // The success text is set only when PrintReport returns without
@@ -180,6 +178,7 @@ namespace Valsanix.Report.UI.ViewModels
                             }
                             finally
                             {
+                                StiOptions.Engine.GlobalEvents.ReportPrinted -= printed;
                                 r.IsPrinting = false;
                             }
                         });

@@ -29,13 +29,13 @@ namespace Valsanix.Report.Tests.Screens
         }
 
         /// <summary>
-        /// The import screen on a stand-in repository holding the named reports, two to a page.
+        /// The import screen on a stand-in repository holding the named reports, with the rows per
+        /// page of the options.
         /// </summary>
         private static IReportImportViewModel OpenRepository(ScreenHarness h, params string[] names)
         {
             var repository = h.Resolve<IOptionsDataService>().Options.GeneralOptions.SymmertyRepository;
             repository.IsUsed = true;
-            repository.RowsPerPage = 2;
             repository.ConnectionString = h.SqlSource("Repository").GetConnectionString();
             var database = h.Resolve<IDatabaseReportService>();
             foreach (var name in names)
@@ -101,6 +101,7 @@ namespace Valsanix.Report.Tests.Screens
             using (var h = new ScreenHarness())
             {
                 var library = h.NewLibrary("Finance");
+                h.Resolve<IOptionsDataService>().Options.GeneralOptions.SymmertyRepository.RowsPerPage = 2;
                 var import = OpenRepository(h, "Stock", "Sales", "Staff");
                 Assert.Equal(2, import.Pager.TotalPage);
                 Assert.Equal(new[] { "Sales", "Staff" }, import.Pager.List.Select(r => r.Name));
@@ -125,6 +126,7 @@ namespace Valsanix.Report.Tests.Screens
         {
             using (var h = new ScreenHarness())
             {
+                // Rows per page left at 0, as new options have it.
                 var import = OpenRepository(h, "Stock");
                 var id = import.Pager.List.Single().Id;
                 import.DownloadReportCommand.Execute(id);

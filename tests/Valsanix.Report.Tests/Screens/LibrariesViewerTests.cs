@@ -266,7 +266,7 @@ namespace Valsanix.Report.Tests.Screens
         {
             using (var h = new ScreenHarness())
             {
-                var library = Library(h, "Sales", null, "Print north", "Print lost");
+                var library = Library(h, "Sales", null, "Print lost", "Print north");
                 File.Delete(library.ReportInformations.Single(r => r.Name == "Print lost").SavePath);
                 var viewer = Viewer(h);
                 IReportPrintingViewModel printing = null;
@@ -290,7 +290,10 @@ namespace Valsanix.Report.Tests.Screens
                 var lost = printing.Reports.Single(r => r.ReportInformation.Name == "Print lost");
                 Assert.True(lost.HasErrored);
                 Assert.Contains(".mrt", lost.Message);
-                Assert.False(printing.Reports.Single(r => r.ReportInformation.Name == "Print north").HasErrored);
+                // Printed first, the missing one is not marked by the print of the next.
+                Assert.False(lost.IsPrinted);
+                var north = printing.Reports.Single(r => r.ReportInformation.Name == "Print north");
+                Assert.True(north.IsPrinted && !north.HasErrored);
             }
         }
 
@@ -305,9 +308,12 @@ namespace Valsanix.Report.Tests.Screens
             {
                 var repository = h.Resolve<IOptionsDataService>().Options.GeneralOptions.SymmertyRepository;
                 repository.IsUsed = true;
-                repository.RowsPerPage = 10;
                 repository.ConnectionString = h.SqlSource("Repository").GetConnectionString();
-                var north = Library(h, "Sales", null, "North").ReportInformations.Single();
+                var library = h.NewLibrary("Sales");
+                var screen = h.Resolve<IReportCreateViewModel>();
+                screen.NewReportCreate.ReportInformation.Name = "North";
+                Assert.True(ScreenHarness.Click(screen.CreateCommand));
+                var north = h.Resolve<ILibraryFileDataService>().GetById(library.Id).ReportInformations.Single();
                 var templates = h.Resolve<IReportManipulationService>();
                 var export = new ReportExportWrapper(new ReportExport { ReportInformation = north });
                 export.ReportString = templates.SerializeTemplateToString(north);

@@ -44,12 +44,13 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
                     cancellationToken.ThrowIfCancellationRequested();
 
                 // The page size comes from the options, so the count of rows returned depends on
-                // the user's settings.
+                // the user's settings; 0 falls back to 10, as the import screen's pager does.
+                var rowsPerPage = _optionsDataRepository.Options.GeneralOptions.SymmertyRepository.RowsPerPage;
                 command.Parameters.AddRange(new[]
                 {
                     new SqlParameter("@PageNumber",SqlDbType.Int){Value = pageNumber},
                     new SqlParameter("@Search",SqlDbType.VarChar){Value = search},
-                    new SqlParameter("@RowsPerPage",SqlDbType.Int){Value = _optionsDataRepository.Options.GeneralOptions.SymmertyRepository.RowsPerPage}
+                    new SqlParameter("@RowsPerPage",SqlDbType.Int){Value = rowsPerPage == 0 ? 10 : rowsPerPage}
                 });
 
                 using (var reader = await command.ExecuteReaderAsync(cancellationToken))
