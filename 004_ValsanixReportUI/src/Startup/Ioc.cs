@@ -48,10 +48,15 @@ namespace Valsanix.Report.UI.Startup
             builder.RegisterType<UcOptions>().As<IUcOptions>();
             builder.RegisterType<UcImport>().As<IUcImport>();
             builder.RegisterType<UcWizard>().As<IUcWizard>();
-            // Both wizard pages register as IWizardPage, so resolving IEnumerable<IWizardPage>
-            // yields both, while a single IWizardPage yields the last one, UcWizTheme.
+            // Every wizard page registers as IWizardPage, so resolving IEnumerable<IWizardPage>
+            // yields them all in this order, while a single IWizardPage yields the last one,
+            // UcWizFinished.
             builder.RegisterType<UcWizLanguage>().As<IWizardPage>();
             builder.RegisterType<UcWizTheme>().As<IWizardPage>();
+            builder.RegisterType<UcWizDataSource>().As<IWizardPage>();
+            builder.RegisterType<UcWizLibrary>().As<IWizardPage>();
+            builder.RegisterType<UcWizOther>().As<IWizardPage>();
+            builder.RegisterType<UcWizFinished>().As<IWizardPage>();
             builder.RegisterType<UcThemeSelector>().As<IUcThemeSelector>();
             builder.RegisterType<WinLibrarySelector>().As<IWinLibrarySelector>();
             builder.RegisterType<WinCreateLibrary>().As<IWinCreateLibrary>();

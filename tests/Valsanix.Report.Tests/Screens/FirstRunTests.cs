@@ -18,13 +18,18 @@ namespace Valsanix.Report.Tests.Screens
                 var main = h.Resolve<IMainViewModel>();
                 var wizard = (IWizardViewModel)Assert.IsType<WizardView>(main.CurrentTransitionControl).DataContext;
                 var options = wizard.Options;
-                Assert.IsType<LanguagePage>(wizard.CurrentWizardControl);
-                Assert.True(ScreenHarness.Click(wizard.NextWizardCommand));
-                Assert.IsType<ThemePage>(wizard.CurrentWizardControl);
-                Assert.False(wizard.NextWizardCommand.CanExecute(null));
+                // Next goes on to the page given, which edits the wizard's options.
+                void Next<TPage>()
+                {
+                    Assert.True(ScreenHarness.Click(wizard.NextWizardCommand));
+                    Assert.IsType<TPage>(wizard.CurrentWizardControl);
+                    Assert.Same(options, wizard.CurrentWizardControl.DataContext);
+                }
 
+                Assert.IsType<LanguagePage>(wizard.CurrentWizardControl);
                 var culture = options.GeneralOptions.CultureInformation;
                 culture.SelectedCulture = culture.Cultures.Single(c => c.Name == "en-US");
+                Next<ThemePage>();
                 var theme = options.ColorSchemeOptions.AppThemes.Single(t => t.Name == "BaseDark");
                 wizard.SetLookAndFeelCommand.Execute(theme);
 
@@ -44,11 +49,16 @@ namespace Valsanix.Report.Tests.Screens
                     ScreenHarness.WaitFor(() => dialog.IsValid);
                     return ScreenHarness.Click(dialog.SelectCommand);
                 });
+                Next<DataSourcePage>();
                 wizard.CreateDataSourceCommand.Execute(null);
                 h.OnLibraryCreator("Finance");
+                Next<LibraryPage>();
                 wizard.CreateLibraryCommand.Execute(null);
+                Next<OtherPage>();
                 options.GeneralOptions.SymmertyRepository.IsUsed = true;
                 wizard.ChangeValsanixRepositoryConnection.Execute(null);
+                Next<FinishedPage>();
+                Assert.False(wizard.NextWizardCommand.CanExecute(null));
 
                 Assert.True(ScreenHarness.Click(wizard.CloseWizardCommand));
                 Assert.IsType<MainMenuView>(main.CurrentTransitionControl);

@@ -105,8 +105,13 @@ namespace Valsanix.Report.Tests.Screens
             builder.RegisterType<ImportView>().As<IUcImport>();
             builder.RegisterType<HelpView>().As<IUcHelpViewer>();
             builder.RegisterType<WizardView>().As<IUcWizard>();
+            // The wizard pages in the order Startup/Ioc.cs registers them.
             builder.RegisterType<LanguagePage>().As<IWizardPage>();
             builder.RegisterType<ThemePage>().As<IWizardPage>();
+            builder.RegisterType<DataSourcePage>().As<IWizardPage>();
+            builder.RegisterType<LibraryPage>().As<IWizardPage>();
+            builder.RegisterType<OtherPage>().As<IWizardPage>();
+            builder.RegisterType<FinishedPage>().As<IWizardPage>();
             builder.RegisterType<ViewerView>().As<IUcStimulsoftReportViewer>();
             builder.RegisterType<DialogWindows>().AsImplementedInterfaces();
             Ioc.Container = _container = builder.Build();
@@ -321,6 +326,14 @@ namespace Valsanix.Report.Tests.Screens
     public class LanguagePage : ViewDouble, IWizardPage { }
 
     public class ThemePage : ViewDouble, IWizardPage { }
+
+    public class DataSourcePage : ViewDouble, IWizardPage { }
+
+    public class LibraryPage : ViewDouble, IWizardPage { }
+
+    public class OtherPage : ViewDouble, IWizardPage { }
+
+    public class FinishedPage : ViewDouble, IWizardPage { }
 
     public class ViewerView : ViewDouble, IUcStimulsoftReportViewer
     {

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Valsanix.Report.UI.Views.Wizard
+{
+    /// <summary>
+    /// A wizard page; the wizard sets its DataContext to the options being edited.
+    /// </summary>
+    public partial class UcWizDataSource : UserControl, IWizardPage
+    {
+        public UcWizDataSource()
+        {
+            InitializeComponent();
+        }
+    }
+}
