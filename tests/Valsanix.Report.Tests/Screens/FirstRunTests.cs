@@ -39,9 +39,15 @@ namespace Valsanix.Report.Tests.Screens
                 {
                     var dialog = (IConnectionStringCreateViewModel)window;
                     var connection = dialog.ConnectionSettings;
-                    if (string.IsNullOrEmpty(connection.Name))
+                    // A new data source is named and given a type; the repository's database,
+                    // emptied on opening, is typed in.
+                    if (connection.ShowConnectionTypes)
+                    {
                         connection.Name = "Sales";
-                    connection.ConnectionType = ReportSqlConnectionType.Valsanix;
+                        connection.SelectedConnectionType = connection.ConnectionTypes.Single(t => t.ConnectionType == ReportSqlConnectionType.Valsanix);
+                    }
+                    else
+                        connection.Database = sql.Database;
                     connection.Server = sql.Server;
                     connection.UserName = sql.UserName;
                     connection.Password = sql.Password;
