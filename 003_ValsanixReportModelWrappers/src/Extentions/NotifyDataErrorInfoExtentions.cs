@@ -34,9 +34,8 @@ namespace Valsanix.Report.ModelWrappers.Extentions
                 result.AppendLine($"{error.Key}: {error.Value?.Aggregate((a, b) => $"{a}, {b}")}");
             }
 
-            // Reflects over T, the compile-time type, so only properties declared on it or its
-            // bases are visited.
-            foreach (var prop in typeof(T).GetProperties(BindingFlags.Public| BindingFlags.Instance))
+            // Reflects over the runtime type, so nested wrappers are found however the wrapper is typed.
+            foreach (var prop in notifyDataErrorInfoBase.GetType().GetProperties(BindingFlags.Public| BindingFlags.Instance))
             {
                 // Only nested wrappers that currently have errors are descended into; other
                 // property values are skipped.
@@ -45,8 +44,6 @@ namespace Valsanix.Report.ModelWrappers.Extentions
                     continue;
                 }
 
-                // The nested call runs with T as NotifyDataErrorInfoBase, so deeper levels reflect
-                // over that type.
                 result.Append(GetValidationErrorList(notifyDataErrorInfo));
             }
 

@@ -13,12 +13,11 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
             get { return _selectedMailHostConfiguration; }
             set
             {
-                // MailTemplate must be set first, and the value must be non-null, or the next line
-                // throws.
                 _selectedMailHostConfiguration = value;
-                // Choosing a host copies its Id into the template, so the template always points
-                // at the selected host.
-                this.MailTemplate.MailHostConfigurationId = _selectedMailHostConfiguration.Id;
+                // Choosing a host copies its Id into the template, so the template points at the
+                // selected host; a cleared selection or a template not yet set is left as it is.
+                if (value != null && MailTemplate != null)
+                    this.MailTemplate.MailHostConfigurationId = _selectedMailHostConfiguration.Id;
                 OnPropertyChanged("SelectedMailHostConfiguration");
             }
         }

@@ -73,14 +73,12 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
         public LibraryListItemWrapper SelectedLibrary
         {
             get { return _selectedLibrary; }
-            // Only a non-null selection triggers validation, so clearing the selection leaves the
-            // earlier validation state in place.
+            // Every change re-validates, so clearing the selection shows the missing-library error.
             set
             {
                 _selectedLibrary = value;
 
-                if (value != null)
-                    Validate();
+                Validate();
 
                 OnPropertyChanged();
             }

@@ -150,6 +150,10 @@ namespace Valsanix.Report.Tests.ModelWrappers
             host.UserCredentials.UserName = "user";
             Assert.True(raised);
             Assert.True(host.IsChanged);
+            // The error list reaches the child's errors however the wrapper is typed.
+            host.UserCredentials.AuthorisationRequired = true;
+            NotifyDataErrorInfoBase baseTyped = host;
+            Assert.Contains("Password: ", baseTyped.GetValidationErrorList());
 
             host.RejectChanges();
             Assert.False(host.IsChanged);

@@ -62,6 +62,10 @@ namespace Valsanix.Report.Tests.Screens
                 // A file stands where the report folder goes.
                 File.WriteAllText(h.Resolve<ILibraryFileDataService>().GetAll().Single().ReportSavePath, "");
                 screen.NewReportCreate.ReportInformation.Name = "Orders";
+                var library = screen.NewReportCreate.SelectedLibrary;
+                screen.NewReportCreate.SelectedLibrary = null;
+                Assert.False(screen.CreateCommand.CanExecute(null));
+                screen.NewReportCreate.SelectedLibrary = library;
                 Assert.True(ScreenHarness.Click(screen.CreateCommand));
                 Assert.StartsWith("Error: ", h.Said.Single());
                 Assert.Equal(Guid.Empty, screen.NewReportCreate.ReportInformation.Id);

@@ -212,6 +212,8 @@ namespace Valsanix.Report.Tests.Screens
                 h.OnShow<IWinMailTemplateEditor>(o =>
                 {
                     var editor = (IMailTemplateEditorViewModel)o;
+                    // A host list cleared by its box leaves the template's host in place.
+                    editor.MailTemplateCreate.SelectedMailHostConfiguration = null;
                     var template = editor.MailTemplateCreate.MailTemplate;
                     template.Name = template.Name == null ? "Monthly" : "Quarterly";
                     template.MailMessage.Subject = "Sales";
