@@ -293,13 +293,14 @@ namespace Valsanix.Report.UI.ViewModels
             if (opennedDataContext != null && opennedDataContext.NeedSaving)
                 opennedDataContext.Save();
 
-            // A disposable previous control is never reused: it is disposed and cleared, so a
-            // fresh view is resolved below. Only a non-disposable control of the requested type is
-            // recycled.
+            // A previous control that is disposable, or whose view model is, is never reused: it is
+            // disposed and cleared, so a fresh view is resolved below. Only a control with nothing
+            // to dispose is recycled.
             T control = _previouseLoadedControl as T;
-            if (_previouseLoadedControl is IDisposable)
+            var disposable = _previouseLoadedControl as IDisposable ?? _previouseLoadedControl?.DataContext as IDisposable;
+            if (disposable != null)
             {
-                ((IDisposable)_previouseLoadedControl).Dispose();
+                disposable.Dispose();
                 control = null;
                 _previouseLoadedControl = null;
             }

@@ -386,7 +386,8 @@ namespace Valsanix.Report.UI.ViewModels
 
                 // The mail template id is cleared only for serialization, so the exported template
                 // does not carry it. AcceptChanges after both the change and the restore keeps the
-                // wrapper from reporting the temporary change as an edit.
+                // wrapper from reporting the temporary change as an edit; the restore runs even
+                // when serialization fails.
                 Guid tempMailId = reportExport.ReportInformation.MailTemplateId;
                 reportExport.ReportInformation.MailTemplateId = Guid.Empty;
 
@@ -394,13 +395,18 @@ namespace Valsanix.Report.UI.ViewModels
                 //AcceptChanges but with proper model only
                 reportExport.ReportInformation.AcceptChanges();
 
-                reportExport.ReportString = GetReportTemplateString(reportExport.ReportInformation.Model);
+                try
+                {
+                    reportExport.ReportString = GetReportTemplateString(reportExport.ReportInformation.Model);
+                }
+                finally
+                {
+                    //revert back
+                    reportExport.ReportInformation.MailTemplateId = tempMailId;
 
-                //revert back
-                reportExport.ReportInformation.MailTemplateId = tempMailId;
-
-                //AcceptChanges but with proper model only
-                reportExport.ReportInformation.AcceptChanges();
+                    //AcceptChanges but with proper model only
+                    reportExport.ReportInformation.AcceptChanges();
+                }
 
                 // An empty serialization is treated as a failure of this report rather than
                 // exported.

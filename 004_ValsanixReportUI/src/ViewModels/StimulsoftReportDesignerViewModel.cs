@@ -63,9 +63,9 @@ namespace Valsanix.Report.UI.ViewModels
 
             try
             {
-                // Loading the same Id again returns false and keeps the open report, including any
-                // unsaved edits.
-                if (ReportInformationFile?.Id == reportInformationFile.Id)
+                // Loading the same Id again while its report is open returns false and keeps the
+                // open report, including any unsaved edits.
+                if (ReportInformationFile?.Id == reportInformationFile.Id && Report != null)
                     return await Task.FromResult(false);
 
                 ReportInformationFile = reportInformationFile;
@@ -75,8 +75,10 @@ namespace Valsanix.Report.UI.ViewModels
                 Report = _reportManipulationService.LoadTemplate(ReportInformationFile, false, false);
 
                 _eventAggregator.GetEvent<MainTitleChange>().Publish(ReportInformationFile.Name);
-                // A SaveReportEvent from anywhere in the app saves without asking first.
-                _eventAggregator.GetEvent<SaveReportEvent>().Subscribe(save => SaveReport());
+                // A SaveReportEvent from anywhere in the app saves without asking first; the
+                // handler is subscribed once, however many templates are loaded.
+                _eventAggregator.GetEvent<SaveReportEvent>().Unsubscribe(OnSaveReportEvent);
+                _eventAggregator.GetEvent<SaveReportEvent>().Subscribe(OnSaveReportEvent);
 
                 return await Task.FromResult(true);
             }
@@ -135,6 +137,11 @@ namespace Valsanix.Report.UI.ViewModels
             }
         }
 
+        private void OnSaveReportEvent(bool save)
+        {
+            SaveReport();
+        }
+
         private void GlobalEventsOnSavingReportInDesigner(object sender, StiSavingObjectEventArgs stiSavingObjectEventArgs)
         {
             SaveReport();
@@ -149,6 +156,7 @@ namespace Valsanix.Report.UI.ViewModels
             // Unsubscribing releases the static event's reference, so a disposed instance never
             // receives designer saves.
             StiOptions.Engine.GlobalEvents.SavingReportInDesigner -= GlobalEventsOnSavingReportInDesigner;
+            _eventAggregator.GetEvent<SaveReportEvent>().Unsubscribe(OnSaveReportEvent);
         }
 
         private void DisposeReport()

@@ -87,7 +87,8 @@ namespace Valsanix.Report.UI.ViewModels
                 return true;
 
             // Set before rendering so the loading message and the title event can use the file
-            // name.
+            // name; a failed load puts back the file of the report still shown.
+            var shownFile = ReportInformationFile;
             ReportInformationFile = reportInformationFile;
 
             IsRendering = true;
@@ -108,9 +109,16 @@ namespace Valsanix.Report.UI.ViewModels
                 _eventAggregator.GetEvent<MainTitleChange>().Publish(ReportInformationFile.Name);
 
                 // Swap the finished report in, then clear the field. Otherwise
-                // DisposeRenderingReport would later dispose the report that is on screen.
+                // DisposeRenderingReport would later dispose the report that is on screen. The
+                // report shown before is stopped and released.
+                var shownReport = Report;
                 Report = _renderingReport;
                 _renderingReport = null;
+                if (shownReport != null)
+                {
+                    shownReport.IsStopped = true;
+                    shownReport.Dispose();
+                }
 
                 return true;
             }
@@ -124,6 +132,7 @@ namespace Valsanix.Report.UI.ViewModels
                         "StimulsoftReportViewerViewModel_Load_Error_Message".GetLocalizedValue<string>());
 
                 DisposeRenderingReport();
+                ReportInformationFile = shownFile;
                 _log.Error(ex);
 
                 return false;

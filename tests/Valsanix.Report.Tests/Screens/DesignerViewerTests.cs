@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prism.Events;
@@ -6,6 +7,7 @@ using Stimulsoft.Report;
 using Stimulsoft.Report.Design;
 using Stimulsoft.Report.Events;
 using Valsanix.Report.Models.Emails;
+using Valsanix.Report.ModelWrappers;
 using Valsanix.Report.ModelWrappers.Wrapper;
 using Valsanix.Report.Tests.Email;
 using Valsanix.Report.UI.Events;
@@ -55,6 +57,64 @@ namespace Valsanix.Report.Tests.Screens
                 Assert.Equal("Stock levels", SavedName(entry.SavePath));
                 Assert.EndsWith(" - Stock levels", main.Title);
                 Assert.Empty(h.Said);
+
+                // The menu's save saves once however many templates were loaded, and no more once
+                // the designer is closed.
+                var toasts = new List<ToastInformation>();
+                var events = h.Resolve<IEventAggregator>();
+                events.GetEvent<ToastEvent>().Subscribe(toasts.Add);
+                Assert.True(designer.Load(h.NewReport(h.NewLibrary("Stock"), "Orders")).Result);
+                events.GetEvent<SaveReportEvent>().Publish(true);
+                Assert.Single(toasts);
+                designer.Dispose();
+                events.GetEvent<SaveReportEvent>().Publish(true);
+                Assert.Single(toasts);
+            }
+        }
+
+        [Fact]
+        public void ATemplateThatFailedToLoadLoadsOnceMendedAndTheViewerKeepsTheReportItShows()
+        {
+            using (var h = new ScreenHarness())
+            {
+                var library = h.NewLibrary("Finance");
+                var shown = h.NewReport(library, "Stock");
+                var broken = h.NewReport(library, "Orders");
+                var template = File.ReadAllText(broken.SavePath);
+                File.WriteAllText(broken.SavePath, "not a template");
+
+                var designer = h.Resolve<IStimulsoftReportDesignerViewModel>();
+                Assert.False(designer.Load(broken).Result);
+                var viewer = h.Resolve<IStimulsoftReportViewerViewModel>();
+                Assert.True(viewer.Load(shown).Result);
+                Assert.False(viewer.Load(broken).Result);
+                Assert.Equal(shown.Id, viewer.ReportInformationFile.Id);
+                Assert.Equal(2, h.Said.Count);
+
+                File.WriteAllText(broken.SavePath, template);
+                Assert.True(designer.Load(broken).Result);
+                Assert.True(viewer.Load(broken).Result);
+            }
+        }
+
+        [Fact]
+        public void AViewerCoveredByTheMenuIsReleasedWhenAnotherReportIsShown()
+        {
+            using (var h = new ScreenHarness())
+            {
+                var library = h.NewLibrary("Finance");
+                var main = h.Resolve<IMainViewModel>();
+                var preview = h.Resolve<IEventAggregator>().GetEvent<PreviewReportEvent>();
+                preview.Publish(h.NewReport(library, "Stock"));
+                var first = (IStimulsoftReportViewerViewModel)main.CurrentTransitionControl.DataContext;
+                ScreenHarness.WaitFor(() => first.Report != null);
+
+                ScreenHarness.Click(main.OpenMenuCommand);
+                preview.Publish(h.NewReport(library, "Orders"));
+                var second = (IStimulsoftReportViewerViewModel)main.CurrentTransitionControl.DataContext;
+                ScreenHarness.WaitFor(() => second.Report != null);
+                Assert.Equal("Orders", second.Report.ReportName);
+                Assert.Null(first.Report);
             }
         }
 
