@@ -173,9 +173,9 @@ namespace Valsanix.Report.UI.ViewModels
             var reselectTheSame = itemTracker.Equals(item); // the user wants to reselect the same item from start
 
             // The previously chosen partner was locked when picked, so it is unlocked before the
-            // swap is cleared.
-            if (reselectTheSame && item.SwapWith != null)
-                item.SwapWith.CanBeSelected = true; // if we're reselecting the item with the same (that's why we released it to be selectable again)
+            // swap is cleared or moved to another partner.
+            if (item.SwapWith != null)
+                item.SwapWith.CanBeSelected = true; // the old partner is released to be selectable again
 
             item.SwapWith = !reselectTheSame ? itemTracker : null;
 
