@@ -93,6 +93,9 @@ namespace Valsanix.Report.UI.ViewModels
             {
                 _isPrinting = value;
                 OnPropertyChanged();
+                // CanPrint depends on IsPrinting as well.
+                OnPropertyChanged("CanPrint");
+                InvalidateCommands();
             }
         }
 
@@ -151,6 +154,7 @@ namespace Valsanix.Report.UI.ViewModels
         /// </summary>
         private async void PrintReportExecute(object parameter)
         {
+            IsPrinting = true;
             await Task.Run(() =>
                 {
                     Reports.ToList().ForEach(r =>
@@ -160,6 +164,7 @@ namespace Valsanix.Report.UI.ViewModels
                             {
                                 r.IsPrinting = true;
                                 r.IsPrinted = false;
+                                r.HasErrored = false;
                                 r.Message = "General_Printing".GetLocalizedValue<string>();
 
                                 // ReportPrinted is a global Stimulsoft event and is not tied to
@@ -183,6 +188,7 @@ namespace Valsanix.Report.UI.ViewModels
                             }
                         });
                 });
+            IsPrinting = false;
         }
 
         #endregion methods   
