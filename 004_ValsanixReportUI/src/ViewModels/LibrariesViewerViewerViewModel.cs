@@ -176,16 +176,22 @@ namespace Valsanix.Report.UI.ViewModels
         }
 
         /// <summary>
-        /// Called when pending changes must be resolved: Yes applies them to the selected library,
-        /// any other answer discards them. Both paths need a selected library.
+        /// Called when pending changes must be resolved: Yes applies them to every library that has
+        /// them, any other answer discards them. The selected library is restored afterwards.
         /// </summary>
         public void Save()
         {
             var sResult = _dialogService.ShowSavePrompt();
-            if (sResult == MessageDialogResult.Yes)
-                OnApplyChangesExecute(null);
-            else
-                OnRejectChangesExecute(null);
+            var selected = SelectedLibraryWrapper;
+            foreach (var library in LibraryWrappers.Where(l => l.IsChanged).ToList())
+            {
+                SelectedLibraryWrapper = library;
+                if (sResult == MessageDialogResult.Yes)
+                    OnApplyChangesExecute(null);
+                else
+                    OnRejectChangesExecute(null);
+            }
+            SelectedLibraryWrapper = selected;
         }
 
         #endregion
@@ -246,7 +252,7 @@ namespace Valsanix.Report.UI.ViewModels
             // reported as a pending change.
             LibraryWrappers.AcceptChanges();
             if (selectAfter)
-                SelectedLibraryWrapper = LibraryWrappers.First(l => l.Id == libraryListItem.Id);
+                SelectedLibraryWrapper = LibraryWrappers.FirstOrDefault(l => l.Id == libraryListItem.Id);
         }
 
         private void OnReportCreated(ReportInformationFile reportInformationFile)
@@ -596,10 +602,9 @@ namespace Valsanix.Report.UI.ViewModels
                     else if (allInGroup != null)
                         allInGroup.DisplayName = allGroup.DisplayName;
 
-                    // The reconciled list is committed so group maintenance never counts as a
-                    // pending change and never sets NeedSaving or triggers the uncommitted-changes
-                    // warning.
-                    selectedLibraryWrapper.AcceptChanges();
+                    // Only the reconciled list is committed, so group maintenance never counts as a
+                    // pending change and reports removed but not yet applied stay pending.
+                    selectedLibraryWrapper.GroupNames.AcceptChanges();
                 }
             }
             catch (Exception e)
