@@ -147,10 +147,12 @@ namespace Valsanix.Report.Tests.Screens
             {
                 var main = h.SqlSource("Main");
                 var backup = h.SqlSource("Backup");
-                h.Resolve<IOptionsDataService>().Options.DataSourcesOptions.ValsanixConnections.AddRange(new[] { main, backup });
+                var spare = h.SqlSource("Spare");
+                h.Resolve<IOptionsDataService>().Options.DataSourcesOptions.ValsanixConnections.AddRange(new[] { main, backup, spare });
                 var library = Library(h, "Sales", main, "North|Regions");
                 var viewer = Viewer(h);
                 var north = Report(viewer, "North");
+                var spareFreed = false;
                 h.OnShow<IWinReportEditor>(o =>
                 {
                     var editor = (IReportEditorViewModel)o;
@@ -159,13 +161,17 @@ namespace Valsanix.Report.Tests.Screens
                     report.Description = "Sales of the north east";
                     report.GroupName = "Areas";
                     var swap = editor.EditedReport.DataSources.Single(d => d.Id == main.Id).DataSourceSwapCommands.Single(c => c.Id == backup.Id);
+                    ScreenHarness.Click(swap.Command, new object[] { main.Id, spare.Id });
                     ScreenHarness.Click(swap.Command, new object[] { main.Id, backup.Id });
+                    spareFreed = editor.EditedReport.DataSources.Single(d => d.Id == spare.Id).CanBeSelected;
                     ScreenHarness.Click(editor.OkCommand);
                     return true;
                 });
 
                 ScreenHarness.Click(viewer.ConfigureReportInformationCommand, north.Id);
 
+                // Swapped first to Spare, then to Backup: Spare can be ticked again.
+                Assert.True(spareFreed);
                 Assert.Equal(new[] { "All", "Areas" }, viewer.SelectedLibraryWrapper.GroupNames.Select(g => g.Name));
                 var template = new StiReport();
                 template.Load(north.SavePath);
@@ -240,9 +246,12 @@ namespace Valsanix.Report.Tests.Screens
             using (var h = new ScreenHarness())
             {
                 var library = Library(h, "Sales", null, "North", "South", "West");
+                h.NewLibrary("Stock");
                 var viewer = Viewer(h);
                 var north = Report(viewer, "North");
                 ScreenHarness.Click(viewer.DeleteReportInformationCommand, north.Id);
+                // A language change refreshes the groups but keeps the deletion pending.
+                h.Resolve<IEventAggregator>().GetEvent<LanguageChangedEvent>().Publish(true);
                 Assert.True(viewer.NeedSaving);
                 Assert.True(File.Exists(north.SavePath));
                 ScreenHarness.Click(viewer.ApplyChangesCommand);
@@ -253,10 +262,14 @@ namespace Valsanix.Report.Tests.Screens
                 Assert.StartsWith("Information", h.Said.Single());
                 viewer.SelectedLibraryWrapper.IsSelected = true;
                 ScreenHarness.Click(viewer.DeleteReportInformationCommand);
-                Assert.Empty(viewer.SelectedLibraryWrapper.ReportInformations);
+                var sales = viewer.SelectedLibraryWrapper;
+                Assert.Empty(sales.ReportInformations);
+                // Leaving while another library is shown resolves the library that was changed.
+                viewer.SelectedLibraryWrapper = viewer.LibraryWrappers.Single(l => l.Name == "Stock");
                 h.SavePrompt = MessageDialogResult.No;
                 viewer.Save();
-                Assert.Equal(2, viewer.SelectedLibraryWrapper.ReportInformations.Count);
+                Assert.Equal(2, sales.ReportInformations.Count);
+                Assert.False(viewer.NeedSaving);
                 Assert.Equal(new[] { "South", "West" }, Saved(h, library).Select(r => r.Name).OrderBy(n => n));
             }
         }
@@ -270,14 +283,16 @@ namespace Valsanix.Report.Tests.Screens
                 File.Delete(library.ReportInformations.Single(r => r.Name == "Print lost").SavePath);
                 var viewer = Viewer(h);
                 IReportPrintingViewModel printing = null;
+                var printableWhilePrinting = true;
                 h.OnShow<IWinReportPrint>(o =>
                 {
                     printing = (IReportPrintingViewModel)o;
                     // Mono's PrinterSettings accepts no printer name CUPS does not know; "" is the
                     // machine's default printer.
                     printing.SelectedPrinter = "";
+                    StiOptions.Engine.GlobalEvents.ReportPrinted += (s, a) => printableWhilePrinting = printing.PrintReportsCommand.CanExecute(null);
                     ScreenHarness.Click(printing.PrintReportsCommand);
-                    ScreenHarness.WaitFor(() => printing.Reports.All(r => r.IsPrinted || r.HasErrored));
+                    ScreenHarness.WaitFor(() => printing.CanPrint && printing.Reports.All(r => r.IsPrinted || r.HasErrored));
                     return true;
                 });
 
@@ -294,6 +309,8 @@ namespace Valsanix.Report.Tests.Screens
                 Assert.False(lost.IsPrinted);
                 var north = printing.Reports.Single(r => r.ReportInformation.Name == "Print north");
                 Assert.True(north.IsPrinted && !north.HasErrored);
+                // A run in progress cannot be started again.
+                Assert.False(printableWhilePrinting);
             }
         }
 
