@@ -346,11 +346,10 @@ namespace Valsanix.Report.UI.Services
                     InitialDirectory = _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory
                 };
                 var accepted = dlg.ShowDialog(Application.Current.MainWindow) == CommonFileDialogResult.Ok;
-                // On cancel the remembered folder is returned instead of null, so callers get a
-                // folder path, not a file name.
+                // On cancel null is returned, so callers can tell it from a chosen file.
                 filename = accepted
                     ? dlg.FileName
-                    : _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory;
+                    : null;
                 // Only an accepted pick updates the remembered folder, and only with the file's
                 // parent folder, e.g. C:\Reports\a.mrt stores C:\Reports.
                 if (accepted && !string.IsNullOrWhiteSpace(filename))
@@ -389,10 +388,10 @@ namespace Valsanix.Report.UI.Services
                 // Filters are added in the order given; null leaves the dialog with no filter.
                 filters?.ToList().ForEach(dlg.Filters.Add);
                 var accepted = dlg.ShowDialog(Application.Current.MainWindow) == CommonFileDialogResult.Ok;
-                // Like the save picker, cancel returns the remembered folder, not null.
+                // Like the save picker, cancel returns null.
                 filename = accepted
                     ? dlg.FileName
-                    : _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory;
+                    : null;
                 if (accepted && !string.IsNullOrWhiteSpace(filename))
                 {
                     _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory = System.IO.Path.GetDirectoryName(filename);

@@ -170,7 +170,7 @@ namespace Valsanix.Report.UI.ViewModels
 
         private void OnAddAttachementExecute(object arg)
         {
-            // The picker hands back the last folder when cancelled, which is not a file.
+            // The picker hands back null when cancelled.
             var path = _dialogService.ShowFileOpen("MailEnvelopCreateViewModel_OnAddAttachmentCommandExecute_ShowFileOpen_Title".GetLocalizedValue<string>());
             if (!File.Exists(path)) return;
 
