@@ -172,9 +172,9 @@ namespace Valsanix.Report.UI.Services
 
             var importedReport = ImportReport(library, reportExport.ReportInformation, report, forceBypassExistingReport);
             // Must run after the import has saved the report, because it looks the report up in
-            // the library by Id with First and throws if the report was not added (for example
-            // when the import returned null for an existing report).
-            SetConnectionToFirstMatchingConnection(library, reportExport);
+            // the library by Id; a skipped or refused import (null) leaves the existing report as is.
+            if (importedReport != null)
+                SetConnectionToFirstMatchingConnection(library, reportExport);
             return importedReport;
         }
 
@@ -410,8 +410,7 @@ namespace Valsanix.Report.UI.Services
         private void SetConnectionToFirstMatchingConnection(LibraryFile library, ReportExport importReport)
         {
             var matches = _optionsDataService.Options.DataSourcesOptions.ValsanixConnections.Select(c => new ValsanixConnectionWrapper(c)).ToList();
-            // First throws when the library holds no report with this Id, which happens when
-            // ImportReport declined to import.
+            // First throws when the library holds no report with this Id.
             var reportInformation = new ReportInformationFileWrapper(library.ReportInformations.First(r => r.Id == importReport.ReportInformation.Id));
 
             // Get matches
@@ -535,10 +534,10 @@ namespace Valsanix.Report.UI.Services
                     var alias = name;
                     var masterSourceName = report.DataSources[view.Name];
                     var detailSourceName = report.DataSources[link.View];
-                    // Parent and child columns are sorted separately, so the pairing relies on the
-                    // From and To names sorting into the same order.
-                    var parentNames = link.Columns.Select(c => c.From).Select(c => c).OrderBy(c => c).ToArray();
-                    var childNames = link.Columns.Select(c => c.To).Select(c => c).OrderBy(c => c).ToArray();
+                    // Both sides follow the column pairs sorted by their From name, so each parent
+                    // column stays with its own child column.
+                    var parentNames = link.Columns.OrderBy(c => c.From).Select(c => c.From).ToArray();
+                    var childNames = link.Columns.OrderBy(c => c.From).Select(c => c.To).ToArray();
                     var relation = new StiDataRelation($"{link.View}{alias}", nameInSource, alias, masterSourceName, detailSourceName, parentNames, childNames);
                     report.Dictionary.Relations.Add(relation);
                 }

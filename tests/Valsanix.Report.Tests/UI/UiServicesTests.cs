@@ -9,6 +9,7 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using Prism.Events;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
+using Valsanix.Report.DataAccess.Models.DatabaseViews;
 using Valsanix.Report.Models.Connections;
 using Valsanix.Report.Models.Emails;
 using Valsanix.Report.Models.Libraries;
@@ -174,6 +175,30 @@ namespace Valsanix.Report.Tests.UI
             // The standard reports' import skips an existing report without asking.
             Assert.Null(service.ImportReport(library, report, template, true));
             Assert.Equal(2, _asked.Count);
+            // Nor does importing its export file swap the report's data source for the options' one.
+            Resolve<IOptionsDataService>().Options.DataSourcesOptions.ValsanixConnections.Add(Source("Dev", "devdb"));
+            var exportFolder = Directory.CreateDirectory(Path.Combine(_folder.Path, "export")).FullName;
+            export.ReportString = service.SerializeTemplateToString(report);
+            service.ExportReportToFile(export, exportFolder);
+            Assert.Null(service.ImportReport(library, Path.Combine(exportFolder, "Orders.arx")));
+            Assert.Null(service.ImportReport(library, Path.Combine(exportFolder, "Orders.arx"), true));
+            Assert.Equal("Live", library.ReportInformations.Single().ValsanixConnections.Single().Name);
+            Assert.Equal("Live", service.LoadTemplate(report.SavePath).Dictionary.Databases.Items.Single().Alias);
+        }
+
+        [Fact]
+        public void A_view_link_relates_each_parent_column_to_its_own_child_column()
+        {
+            // B goes to Y and A to Z, so the two sides do not sort into the same order.
+            var views = new FixedViews(new ViewDefinition("reporting", "Customers", "<Links><Link view='Orders'><Column from='B' to='Y' /><Column from='A' to='Z' /></Link></Links>"),
+                new ViewDefinition("reporting", "Orders", null));
+            var report = NewReport(NewLibrary("Sales"), Source("Live", "db1"));
+            using (var scope = _container.BeginLifetimeScope(b => b.RegisterInstance(views).As<ISqlViewService>()))
+            {
+                var relation = scope.Resolve<IReportManipulationService>().LoadTemplate(report, true, true).Dictionary.Relations.Single();
+
+                Assert.Equal(new[] { "A-Z", "B-Y" }, relation.ParentColumns.Zip(relation.ChildColumns, (p, c) => $"{p}-{c}").OrderBy(p => p));
+            }
         }
 
         [Fact]
@@ -270,6 +295,18 @@ namespace Valsanix.Report.Tests.UI
                     }
                 }
             }
+        }
+
+        private sealed class FixedViews : ISqlViewService
+        {
+            private readonly ViewDefinition[] _views;
+
+            public FixedViews(params ViewDefinition[] views)
+            {
+                _views = views;
+            }
+
+            public IList<ViewDefinition> GetViewDefinitions(string connectionString) => _views;
         }
 
         /// <summary>
