@@ -43,7 +43,7 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
             }
         }
 
-        private async Task SetConnectionAsync(string connectionString = null)
+        private async Task SetConnectionAsync(string connectionString = null, CancellationToken cancellationToken = default)
         {
             if (Connected)
                 return;
@@ -56,9 +56,10 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
             _sqlConnection = new SqlConnection(SqlConnectionString);
             try
             {
-                await _sqlConnection.OpenAsync();
+                await _sqlConnection.OpenAsync(cancellationToken);
             }
-            catch (Exception exception)
+            // A cancelled open stays a cancellation for the caller.
+            catch (Exception exception) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new ArgumentException("ConnectionString is not valid or database cannot be reach", exception);
             }
@@ -80,7 +81,7 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
 
         protected async Task<SqlCommand> GetCommandAsync(string commandText, CancellationToken cancellationToken = new CancellationToken(), CommandType commandType = CommandType.Text)
         {
-            await SetConnectionAsync();
+            await SetConnectionAsync(null, cancellationToken);
             return new SqlCommand(commandText, _sqlConnection) {CommandType = commandType};
         }
 
