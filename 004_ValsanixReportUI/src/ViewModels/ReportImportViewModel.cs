@@ -258,6 +258,8 @@ namespace Valsanix.Report.UI.ViewModels
                 page = 1;
 
             IsLoading = true;
+            // This fetch's own token; the field moves on to the token of any newer fetch.
+            var cancellationToken = CancellationToken.None;
             try
             {
                 // A fetch already in flight is cancelled before a new one starts, so a quick
@@ -270,7 +272,7 @@ namespace Valsanix.Report.UI.ViewModels
                     _cancellationToken.WaitHandle.WaitOne();
                 }
                 _cancellationTokenSource = new CancellationTokenSource();
-                _cancellationToken = _cancellationTokenSource.Token;
+                _cancellationToken = cancellationToken = _cancellationTokenSource.Token;
                 var itemPerPage = _optionsDataService.Options.GeneralOptions.SymmertyRepository.RowsPerPage;
                 // A RowsPerPage of 0 in the options would make the division below fail, so it
                 // falls back to 10.
@@ -289,11 +291,11 @@ namespace Valsanix.Report.UI.ViewModels
                 Models.ImportModels.ValsanixRepositorPage result = null;
                 await Task.Run(async () =>
                 {
-                    result = await _databaseReportService.GetAllAsync(page, Search, _cancellationToken);
-                }, _cancellationToken);
+                    result = await _databaseReportService.GetAllAsync(page, Search, cancellationToken);
+                }, cancellationToken);
                 // A cancellation requested after GetAllAsync has returned still discards its
                 // result here, before Pager is touched.
-                _cancellationToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // An empty result resets the pager to zero pages and no list. This still counts as
                 // a successful load, so IsLoaded becomes true.

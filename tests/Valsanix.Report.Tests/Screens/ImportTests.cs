@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
 using Stimulsoft.Report;
 using Valsanix.Report.Common.Serialisers;
+using Valsanix.Report.Models.ImportModels;
 using Valsanix.Report.Models.Libraries;
 using Valsanix.Report.Models.ReportInformations;
 using Valsanix.Report.UI.Services;
@@ -46,6 +50,31 @@ namespace Valsanix.Report.Tests.Screens
             ScreenHarness.WaitFor(() => import.IsLoaded);
             return import;
         }
+
+        /// <summary>
+        /// A repository that answers each page request only when the test completes it.
+        /// </summary>
+        private class HeldRepository : IDatabaseReportService
+        {
+            public List<TaskCompletionSource<ValsanixRepositorPage>> Requests { get; } = new List<TaskCompletionSource<ValsanixRepositorPage>>();
+
+            public Task<ValsanixRepositorPage> GetAllAsync(int page, string search, CancellationToken cancellationToken)
+            {
+                var request = new TaskCompletionSource<ValsanixRepositorPage>();
+                lock (Requests)
+                    Requests.Add(request);
+                return request.Task;
+            }
+
+            public Task AddUpdateTemplateAsync(ReportInformationFile reportInformation, string reportTemplateString) => throw new NotSupportedException();
+
+            public Task GetTemplateAndInformationAsync(ReportInformationDatabase reportInformationDatabase) => throw new NotSupportedException();
+        }
+
+        private static ValsanixRepositorPage Page(int page, string name) => new ValsanixRepositorPage
+        {
+            CurrentPage = page, TotalCount = 11, ReportInformationDatabases = { new ReportInformationDatabase { Id = Guid.NewGuid(), Name = name } }
+        };
 
         [Fact]
         public void ImportsAReportFileIntoTheChosenLibrary()
@@ -143,6 +172,27 @@ namespace Valsanix.Report.Tests.Screens
                 ScreenHarness.WaitFor(() => chosen.ReportInformations.Any());
                 Assert.Equal(2, h.Shown.Count);
                 Assert.Empty(other.ReportInformations);
+            }
+        }
+
+        [Fact]
+        public void AnEarlierPageArrivingAfterTheNewerOneIsDropped()
+        {
+            using (var h = new ScreenHarness())
+            {
+                h.Resolve<IOptionsDataService>().Options.GeneralOptions.SymmertyRepository.IsUsed = true;
+                var repository = new HeldRepository();
+                var import = h.Resolve<ILifetimeScope>().Resolve<IReportImportViewModel>(TypedParameter.From<IDatabaseReportService>(repository));
+                Assert.True(ScreenHarness.Click(import.PageChangedCommand, 1));
+                ScreenHarness.WaitFor(() => repository.Requests.Count == 1);
+                Assert.True(ScreenHarness.Click(import.PageChangedCommand, 2));
+                ScreenHarness.WaitFor(() => repository.Requests.Count == 2);
+
+                repository.Requests[1].SetResult(Page(2, "Stock"));
+                ScreenHarness.WaitFor(() => import.Pager.List != null);
+                repository.Requests[0].SetResult(Page(1, "Sales"));
+                Assert.Equal(2, import.Pager.CurrentPageIndex);
+                Assert.Equal("Stock", import.Pager.List.Single().Name);
             }
         }
     }
