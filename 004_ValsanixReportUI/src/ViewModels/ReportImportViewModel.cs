@@ -349,7 +349,9 @@ namespace Valsanix.Report.UI.ViewModels
             }
             finally
             {
-                IsLoading = false;
+                // A fetch cancelled by a newer one leaves the loading flag to that fetch.
+                if (!cancellationToken.IsCancellationRequested)
+                    IsLoading = false;
             }
             return false;
         }
