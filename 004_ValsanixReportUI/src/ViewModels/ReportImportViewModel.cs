@@ -265,11 +265,12 @@ namespace Valsanix.Report.UI.ViewModels
                 // A fetch already in flight is cancelled before a new one starts, so a quick
                 // search change or page click does not let an older result overwrite the newer
                 // one. The wait blocks the calling thread until the old token's wait handle is
-                // signalled.
+                // signalled; the old source is then disposed.
                 if (_cancellationTokenSource != null)
                 {
                     _cancellationTokenSource.Cancel();
                     _cancellationToken.WaitHandle.WaitOne();
+                    _cancellationTokenSource.Dispose();
                 }
                 _cancellationTokenSource = new CancellationTokenSource();
                 _cancellationToken = cancellationToken = _cancellationTokenSource.Token;
