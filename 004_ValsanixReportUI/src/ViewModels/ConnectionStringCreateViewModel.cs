@@ -213,8 +213,10 @@ namespace Valsanix.Report.UI.ViewModels
                 this._dialogService.ShowError("ConnectionStringCreateViewModel_OnValidateExecute_Error_Title".GetLocalizedValue<string>(),
                     valitityResult.Exception.Message);
 
-            // Clearing the source disables the cancel command again after the test ends.
+            // Clearing the source disables the cancel command again after the test ends; the
+            // commands are re-queried so the cancel button follows.
             this._cancellationTokenSource = null;
+            this.InvalidateCommands();
         }
 
         private bool OnValidateCanExecute(object args)
