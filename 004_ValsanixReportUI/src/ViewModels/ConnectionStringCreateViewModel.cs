@@ -199,7 +199,7 @@ namespace Valsanix.Report.UI.ViewModels
         private async void OnValidateExecute(object args)
         {
             // A fresh source per test; the cancel command is enabled only while it exists.
-            this._cancellationTokenSource = new CancellationTokenSource();
+            var cancellationTokenSource = this._cancellationTokenSource = new CancellationTokenSource();
             this.IsValidating = true;
             // Validating is set around the await so the test command stays disabled while a test
             // is in progress.
@@ -214,8 +214,10 @@ namespace Valsanix.Report.UI.ViewModels
                     valitityResult.Exception.Message);
 
             // Clearing the source disables the cancel command again after the test ends; the
-            // commands are re-queried so the cancel button follows.
-            this._cancellationTokenSource = null;
+            // commands are re-queried so the cancel button follows. A source that a browse has
+            // put in its place meanwhile stays for that browse.
+            if (this._cancellationTokenSource == cancellationTokenSource)
+                this._cancellationTokenSource = null;
             this.InvalidateCommands();
         }
 
