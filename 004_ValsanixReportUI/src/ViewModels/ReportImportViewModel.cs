@@ -258,19 +258,22 @@ namespace Valsanix.Report.UI.ViewModels
                 page = 1;
 
             IsLoading = true;
+            // This fetch's own token; the field moves on to the token of any newer fetch.
+            var cancellationToken = CancellationToken.None;
             try
             {
                 // A fetch already in flight is cancelled before a new one starts, so a quick
                 // search change or page click does not let an older result overwrite the newer
                 // one. The wait blocks the calling thread until the old token's wait handle is
-                // signalled.
+                // signalled; the old source is then disposed.
                 if (_cancellationTokenSource != null)
                 {
                     _cancellationTokenSource.Cancel();
                     _cancellationToken.WaitHandle.WaitOne();
+                    _cancellationTokenSource.Dispose();
                 }
                 _cancellationTokenSource = new CancellationTokenSource();
-                _cancellationToken = _cancellationTokenSource.Token;
+                _cancellationToken = cancellationToken = _cancellationTokenSource.Token;
                 var itemPerPage = _optionsDataService.Options.GeneralOptions.SymmertyRepository.RowsPerPage;
                 // A RowsPerPage of 0 in the options would make the division below fail, so it
                 // falls back to 10.
@@ -289,11 +292,11 @@ namespace Valsanix.Report.UI.ViewModels
                 Models.ImportModels.ValsanixRepositorPage result = null;
                 await Task.Run(async () =>
                 {
-                    result = await _databaseReportService.GetAllAsync(page, Search, _cancellationToken);
-                }, _cancellationToken);
+                    result = await _databaseReportService.GetAllAsync(page, Search, cancellationToken);
+                }, cancellationToken);
                 // A cancellation requested after GetAllAsync has returned still discards its
                 // result here, before Pager is touched.
-                _cancellationToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // An empty result resets the pager to zero pages and no list. This still counts as
                 // a successful load, so IsLoaded becomes true.
@@ -347,7 +350,9 @@ namespace Valsanix.Report.UI.ViewModels
             }
             finally
             {
-                IsLoading = false;
+                // A fetch cancelled by a newer one leaves the loading flag to that fetch.
+                if (!cancellationToken.IsCancellationRequested)
+                    IsLoading = false;
             }
             return false;
         }
