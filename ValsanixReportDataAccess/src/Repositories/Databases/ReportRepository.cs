@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Threading;
@@ -35,13 +36,12 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
         /// </summary>
         public async Task<ValsanixRepositorPage> GetPageAsync(int pageNumber, string search, CancellationToken cancellationToken = default)
         {
-            var result = new System.Collections.Generic.List<ReportInformationDatabase>();
+            var result = new List<ReportInformationDatabase>();
             var totalCount = 0;
 
             using (var command = await GetCommandAsync("Reporting.GetValsanixReport", cancellationToken, CommandType.StoredProcedure))
             {
-                if (cancellationToken.IsCancellationRequested)
-                    cancellationToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // The page size comes from the options, so the count of rows returned depends on
                 // the user's settings; 0 falls back to 10, as the import screen's pager does.
@@ -55,8 +55,7 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
 
                 using (var reader = await command.ExecuteReaderAsync(cancellationToken))
                 {
-                    if(cancellationToken.IsCancellationRequested)
-                        cancellationToken.ThrowIfCancellationRequested();
+                    cancellationToken.ThrowIfCancellationRequested();
                     // If the first set has several rows, the count from the last row is kept; with
                     // no rows the total stays 0.
                     while (await reader.ReadAsync(cancellationToken))
@@ -64,16 +63,14 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
                         totalCount = await reader.GetValueAsync<int>("NumberOfResult", cancellationToken);
                     }
 
-                    if (cancellationToken.IsCancellationRequested)
-                        cancellationToken.ThrowIfCancellationRequested();
+                    cancellationToken.ThrowIfCancellationRequested();
                     // Moves to the second result set holding the page rows; skipping this would
                     // read the count set as report rows.
                     await reader.NextResultAsync(cancellationToken);
                     cancellationToken.ThrowIfCancellationRequested();
                     while (await reader.ReadAsync(cancellationToken))
                     {
-                        if (cancellationToken.IsCancellationRequested)
-                            cancellationToken.ThrowIfCancellationRequested();
+                        cancellationToken.ThrowIfCancellationRequested();
                         result.Add(new ReportInformationDatabase
                         {
                             Id = await reader.GetValueAsync<Guid>("Id", cancellationToken),
@@ -99,23 +96,20 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
         public async Task GetTemplateAndInformationAsync(ReportInformationDatabase reportInformationDatabase,
             CancellationToken cancellationToken = default)
         {
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
 
             using (
                 var command = await GetCommandAsync("Reporting.GetValsanixReportById", cancellationToken,
                     CommandType.StoredProcedure))
             {
-                if (cancellationToken.IsCancellationRequested)
-                    cancellationToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 command.Parameters.AddRange(new[] { new SqlParameter("@Id", SqlDbType.UniqueIdentifier) { Value = reportInformationDatabase.Id } });
                 using (var reader = await command.ExecuteReaderAsync(cancellationToken))
                 {
                     while (await reader.ReadAsync(cancellationToken))
                     {
-                        if (cancellationToken.IsCancellationRequested)
-                            cancellationToken.ThrowIfCancellationRequested();
+                        cancellationToken.ThrowIfCancellationRequested();
 
                         var reportInfo = await reader.GetValueAsync<string>("ReportInformation", cancellationToken);
                         // A null column value leaves ReportInformation null instead of failing
@@ -126,7 +120,6 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
                         reportInformationDatabase.ReportTemplateString =
                             await reader.GetValueAsync<string>("ReportTemplate", cancellationToken);
                     }
-                    return;
                 }
 
             }
@@ -138,8 +131,7 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
         /// </summary>
         public async Task AddUpdateTemplateAsync(ReportInformationFile reportInformationDatabase, string reportTemplateString, CancellationToken cancellationToken = default)
         {
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
 
             using (
                 var command = await GetCommandAsync("Reporting.AddUpdateValsanixReport", cancellationToken,
@@ -150,14 +142,13 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
                     new SqlParameter("@Id",SqlDbType.UniqueIdentifier){Value = reportInformationDatabase.Id},
                     new SqlParameter("@Name", SqlDbType.VarChar,30) {Value = reportInformationDatabase.Name},
                     new SqlParameter("@Description", SqlDbType.VarChar,500) {Value = reportInformationDatabase.Description ?? string.Empty},
-                    new SqlParameter("@Creator",SqlDbType.VarChar,256){Value=System.Environment.UserName},
+                    new SqlParameter("@Creator",SqlDbType.VarChar,256){Value=Environment.UserName},
                     new SqlParameter("@CreatedDate",SqlDbType.DateTime){Value=reportInformationDatabase.CreatedDate},
                     new SqlParameter("@ReportInformation",SqlDbType.NVarChar){Value =XmlSerialisation.Serialize(reportInformationDatabase)},
                     new SqlParameter("@ReportTemplateString",SqlDbType.NVarChar){Value =reportTemplateString}
                 });
 
-                if (cancellationToken.IsCancellationRequested)
-                    cancellationToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 await command.ExecuteScalarAsync(cancellationToken);
             }
@@ -165,15 +156,13 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
 
         public async Task<bool> DeleteByIdAsync(Guid id, CancellationToken cancellationToken = default)
         {
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
 
             using (var command = await GetCommandAsync("Reporting.DeleteValsanixReportById", cancellationToken, CommandType.StoredProcedure))
             {
                 command.Parameters.AddRange(new[] { new SqlParameter("@Id", SqlDbType.UniqueIdentifier) { Value = id } });
 
-                if (cancellationToken.IsCancellationRequested)
-                    cancellationToken.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
 
                 // True only when the procedure reports at least one affected row; with SET NOCOUNT
                 // ON the count is -1, so this would return false.
@@ -183,10 +172,9 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
 
         public async Task<int> GetCountAsync(CancellationToken cancellationToken = default)
         {
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
 
-            using (var command = await this.GetCommandAsync("Reporting.GetValsanixReportCount", cancellationToken, CommandType.StoredProcedure))
+            using (var command = await GetCommandAsync("Reporting.GetValsanixReportCount", cancellationToken, CommandType.StoredProcedure))
             {
                 // The token is not passed here, so cancellation is checked only before the command
                 // is built.

@@ -28,7 +28,7 @@ namespace Valsanix.Report.DataAccess.Repositories.Databases
             if (!string.IsNullOrWhiteSpace(connectionString)) SqlConnectionString = connectionString;
 
             if (string.IsNullOrWhiteSpace(SqlConnectionString))
-                throw new Exception($"{nameof(SqlConnectionString)}");
+                throw new Exception(nameof(SqlConnectionString));
 
             _sqlConnection = new SqlConnection(SqlConnectionString);
             try

@@ -55,7 +55,7 @@ namespace Valsanix.Report.DataAccess.Extentions
             .GetDataSources()
             .Rows
             .Cast<System.Data.DataRow>()
-            .Select(row => $"{((string.IsNullOrWhiteSpace(row["InstanceName"].ToString())) ? row["ServerName"] : $"{row["ServerName"]}\\{row["InstanceName"]}")}")
+            .Select(row => string.IsNullOrWhiteSpace(row["InstanceName"].ToString()) ? row["ServerName"].ToString() : $"{row["ServerName"]}\\{row["InstanceName"]}")
             .OrderBy(s => s)
             .ToList();
 
@@ -63,7 +63,7 @@ namespace Valsanix.Report.DataAccess.Extentions
         {
             // The token only stops a task that has not started yet; IsCancelled reports whether it
             // was requested.
-            return new SqlObjectList(await Task.Run(() => GetServerNames(), token), token.IsCancellationRequested) {};
+            return new SqlObjectList(await Task.Run(() => GetServerNames(), token), token.IsCancellationRequested);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Valsanix.Report.DataAccess.Extentions
                     using (var cmd = new SqlCommand("SELECT name FROM SYS.DATABASES WHERE owner_sid != 0x01ORder By 1", conn))
                         using (var dr = cmd.ExecuteReader())
                             while (dr.Read())
-                                databaseNames.Add(SqlDataReaderExtentions.GetValue<string>(dr, "name"));
+                                databaseNames.Add(dr.GetValue<string>("name"));
                 }
 
                 return databaseNames;
@@ -104,7 +104,7 @@ namespace Valsanix.Report.DataAccess.Extentions
                     using (var cmd = new SqlCommand("SELECT name FROM SYS.DATABASES WHERE owner_sid != 0x01ORder By 1", con))
                     using (var dr = await cmd.ExecuteReaderAsync(token))
                         while (await dr.ReadAsync(token))
-                            list.Add(SqlDataReaderExtentions.GetValue<string>(dr, "name"));
+                            list.Add(dr.GetValue<string>("name"));
                 }
                 return new SqlObjectList(list, token.IsCancellationRequested);
             }
@@ -140,12 +140,10 @@ namespace Valsanix.Report.DataAccess.Extentions
     {
         public static T GetValue<T>(this SqlDataReader reader, string name)
         {
-            T nullValue;
             // DBNull or a null reader gives default(T).
-            if (CheckForNull(reader, name, out nullValue))
+            if (CheckForNull(reader, name, out T nullValue))
                 return nullValue;
-            T enumValue;
-            if (CheckEnum(reader, name, out enumValue))
+            if (CheckEnum(reader, name, out T enumValue))
                 return enumValue;
             var ordinal = reader.GetOrdinal(name);
             try
