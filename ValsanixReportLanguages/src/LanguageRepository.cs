@@ -11,7 +11,6 @@ using WPFLocalizeExtension.Engine;
 
 namespace Valsanix.Report.Languages
 {
-    #region Code
     /// <summary>
     /// Singleton that configures the shared LocalizeDictionary when built, so it should only be
     /// created once per application.
@@ -56,7 +55,7 @@ namespace Valsanix.Report.Languages
             // A blank name returns null and leaves the culture unchanged.
             if (string.IsNullOrWhiteSpace(name)) return null;
 
-            _log.Debug(string.Format("Loading culture {0}", name), null);
+            _log.Debug($"Loading culture {name}");
 
             var culture = CultureInfo.GetCultureInfo(name);
             LocalizeDictionary.Instance.Culture = culture;
@@ -85,5 +84,4 @@ namespace Valsanix.Report.Languages
             return stream;
         }
     }
-    #endregion
 }

@@ -13,8 +13,6 @@ using Valsanix.Report.Languages.Resources;
 
 namespace Valsanix.Report.Languages
 {
-    #region Code
-
     public static class LocalizationExtentions
     {
         /// <summary>
@@ -56,11 +54,11 @@ namespace Valsanix.Report.Languages
         /// case-insensitively. This throws rather than returning null when either the resource or
         /// the entry is missing.
         /// </summary>
-        public static System.IO.Stream GetStiLocalizationXml(this string stiLocationName)
+        public static Stream GetStiLocalizationXml(this string stiLocalizationFile)
         {
             var assembly = typeof(Language).Assembly;
             var resourceName = $"{assembly.GetName().Name}.g.resources";
-            var languageKey = $"resources/sti/{stiLocationName}.xml";
+            var languageKey = $"resources/sti/{stiLocalizationFile}.xml";
 
             DictionaryEntry stiXml;
 
@@ -80,7 +78,7 @@ namespace Valsanix.Report.Languages
                 throw new Exception($"Could not find language resources for key {languageKey}");
             }
 
-            return (System.IO.Stream)stiXml.Value;
+            return (Stream)stiXml.Value;
         }
 
         public static IEnumerable<CultureInfo> GetAvailableCultures()
@@ -116,6 +114,5 @@ namespace Valsanix.Report.Languages
 
             return result;
         }
-        #endregion
     }
 }
