@@ -4,7 +4,7 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
     /// <summary>
     /// Converts a model to a model wrapper.
     /// </summary>
-    public class GroupWrapper : ModelWrapper<Valsanix.Report.ModelWrappers.Wrapper.Base.Group>
+    public class GroupWrapper : ModelWrapper<Group>
     {
         /// <summary>
         /// Converts a entity to a model wrapper.
@@ -12,7 +12,7 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
         /// <param name="model">
         /// The entity that will be converted to a model wrapper.
         /// </param>
-        public GroupWrapper(Valsanix.Report.ModelWrappers.Wrapper.Base.Group model)
+        public GroupWrapper(Group model)
             : base(model)
         {
         }

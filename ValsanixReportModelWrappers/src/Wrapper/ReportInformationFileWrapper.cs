@@ -33,37 +33,37 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
         {
         }
         #region Properties
-        public System.Guid Id
+        public Guid Id
         {
             // The property name the base class keys on comes from the caller, so renaming this
             // property renames the tracked value it reads and writes.
-            get { return GetValue<System.Guid>(); }
+            get { return GetValue<Guid>(); }
             set { SetValue(value); }
         }
 
-        public System.Guid IdOriginalValue { get { return GetOriginalValue<System.Guid>(); } }
+        public Guid IdOriginalValue { get { return GetOriginalValue<Guid>(); } }
 
         /// <summary>
         /// The string passed here must match the property name exactly, or the changed flag reads
         /// the wrong entry.
         /// </summary>
         public bool IdIsChanged { get { return GetIsChanged("Id"); } }
-        public System.Guid LibraryId
+        public Guid LibraryId
         {
-            get { return GetValue<System.Guid>(); }
+            get { return GetValue<Guid>(); }
             set { SetValue(value); }
         }
 
-        public System.Guid LibraryIdOriginalValue { get { return GetOriginalValue<System.Guid>(); } }
+        public Guid LibraryIdOriginalValue { get { return GetOriginalValue<Guid>(); } }
 
         public bool LibraryIdIsChanged { get { return GetIsChanged("LibraryId"); } }
-        public System.Guid MailTemplateId
+        public Guid MailTemplateId
         {
-            get { return GetValue<System.Guid>(); }
+            get { return GetValue<Guid>(); }
             set { SetValue(value); }
         }
 
-        public System.Guid MailTemplateIdOriginalValue { get { return GetOriginalValue<System.Guid>(); } }
+        public Guid MailTemplateIdOriginalValue { get { return GetOriginalValue<Guid>(); } }
 
         public bool MailTemplateIdIsChanged { get { return GetIsChanged("MailTemplateId"); } }
         public string Name
@@ -84,22 +84,22 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
         public string DescriptionOriginalValue { get { return GetOriginalValue<string>(); } }
 
         public bool DescriptionIsChanged { get { return GetIsChanged("Description"); } }
-        public System.DateTime CreatedDate
+        public DateTime CreatedDate
         {
-            get { return GetValue<System.DateTime>(); }
+            get { return GetValue<DateTime>(); }
             set { SetValue(value); }
         }
 
-        public System.DateTime CreatedDateOriginalValue { get { return GetOriginalValue<System.DateTime>(); } }
+        public DateTime CreatedDateOriginalValue { get { return GetOriginalValue<DateTime>(); } }
 
         public bool CreatedDateIsChanged { get { return GetIsChanged("CreatedDate"); } }
-        public Nullable<System.DateTime> LastAccesseDate
+        public DateTime? LastAccesseDate
         {
-            get { return GetValue<Nullable<System.DateTime>>(); }
+            get { return GetValue<DateTime?>(); }
             set { SetValue(value); }
         }
 
-        public Nullable<System.DateTime> LastAccesseDateOriginalValue { get { return GetOriginalValue<Nullable<System.DateTime>>(); } }
+        public DateTime? LastAccesseDateOriginalValue { get { return GetOriginalValue<DateTime?>(); } }
 
         public bool LastAccesseDateIsChanged { get { return GetIsChanged("LastAccesseDate"); } }
         public string GroupName
@@ -199,7 +199,7 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
 
                 // This checks the disk every time validation runs, so a file removed after loading
                 // is reported the next time it is validated.
-                if (!string.IsNullOrWhiteSpace(this.SavePath) && !System.IO.File.Exists(this.SavePath))
+                if (!string.IsNullOrWhiteSpace(this.SavePath) && !File.Exists(this.SavePath))
                     yield return new ValidationResult(LocalizationExtentions.GetLocalizedValue<string>("ReportInformationFileWrapper_Validate_ReportFileMissing"),
                         new[] { "SavePath" });
             }

@@ -12,7 +12,7 @@ namespace Valsanix.Report.ModelWrappers.Wrapper
     /// <summary>
     /// Converts a model to a model wrapper.
     /// </summary>
-    public class ValsanixConnectionWrapper : ModelWrapper<Valsanix.Report.Models.Connections.ValsanixConnection>
+    public class ValsanixConnectionWrapper : ModelWrapper<ValsanixConnection>
     {
         /// <summary>
         /// The fields below are view state only. They are not tracked by the base class and never
