@@ -16,18 +16,18 @@ namespace Valsanix.Report.ModelWrappers.Converters
                 return value;
             }
 
-            var aString = value.ToString();
+            var text = value.ToString();
 
             switch (characterCasing)
             {
                 case CharacterCasing.Lower:
                     // Lower and Upper use the thread's current culture, not the culture argument,
                     // and always return a string.
-                    return aString.ToLower();
+                    return text.ToLower();
                 case CharacterCasing.Normal:
-                    return aString;
+                    return text;
                 case CharacterCasing.Upper:
-                    return aString.ToUpper();
+                    return text.ToUpper();
                 default:
                     // Reached when a numeric parameter parses to an undefined member; the value is
                     // returned as given.
