@@ -34,7 +34,7 @@ namespace Valsanix.Report.UI.ViewModels
         /// <summary>
         /// Used by ProcessTheme when the selected accent name does not parse as a theme style.
         /// </summary>
-        private const StiOffice2013ThemeStyle FallbackThemeStyle = (StiOffice2013ThemeStyle)11;
+        private const StiOffice2013ThemeStyle FallbackThemeStyle = StiOffice2013ThemeStyle.Cobalt;
 
         private readonly IDialogService _dialogService;
         private readonly ILibraryFileDataService _libraryDataService;
@@ -610,7 +610,7 @@ namespace Valsanix.Report.UI.ViewModels
                 if (!Enum.TryParse(Options.ColorSchemeOptions.DefaultAccent, true, out StiOffice2013ThemeStyle selectedTheme))
                     selectedTheme = FallbackThemeStyle;
 
-                StiThemesHelper.SetOffice2013ThemeInfo(default(StiOffice2013Theme), selectedTheme);
+                StiThemesHelper.SetOffice2013ThemeInfo(StiOffice2013Theme.White, selectedTheme);
                 _eventAggregator.GetEvent<ColorChangedEvent>().Publish(true);
             }
             catch (Exception ex)
