@@ -740,7 +740,7 @@ namespace Valsanix.Report.UI.ViewModels
                 // The write check comes before the directory is created. Access errors are wrapped
                 // in a localized exception for ProcessLibrariesChanges to show.
                 if (!Options.LibraryOptions.LibraryFolderLocation.IsDirectoryWritable())
-                    throw new System.UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_CreateNewLibraryFolderLocation_UnAuthorizedUserRight_Error_Message"),
+                    throw new UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_CreateNewLibraryFolderLocation_UnAuthorizedUserRight_Error_Message"),
                                                                                Options.LibraryOptions.LibraryFolderLocation));
 
                 Directory.CreateDirectory(Options.LibraryOptions.LibraryFolderLocation);
@@ -759,7 +759,7 @@ namespace Valsanix.Report.UI.ViewModels
                 // localized access error caught below, and ProcessLibrariesChanges then puts the
                 // original folder value back.
                 if (!Options.LibraryOptions.LibraryFolderLocation.IsDirectoryWritable())
-                    throw new System.UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_MoveExistingLibraryFiles_UnAuthorizedUserRight_Error_Message"),
+                    throw new UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_MoveExistingLibraryFiles_UnAuthorizedUserRight_Error_Message"),
                                                                                Options.LibraryOptions.LibraryFolderLocation));
                 var directoryTo = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
                 var newLocation = Directory.CreateDirectory(Options.LibraryOptions.LibraryFolderLocation);
