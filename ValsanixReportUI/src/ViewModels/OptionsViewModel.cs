@@ -279,7 +279,7 @@ namespace Valsanix.Report.UI.ViewModels
             Options.DataSourcesOptions.ValsanixConnections.Remove(datasource);
         }
 
-        private void OnCreateMailHostExecute(object id)
+        private void OnCreateMailHostExecute(object arg)
         {
             MailHostConfigurationWrapper newMailHost = new MailHostConfigurationWrapper(new MailHostConfiguration());
             try
@@ -367,12 +367,12 @@ namespace Valsanix.Report.UI.ViewModels
         /// <summary>
         /// Templates need a mail host, so creation is blocked until at least one host exists.
         /// </summary>
-        private bool OnCreateMailTemplateCanExecute(object id)
+        private bool OnCreateMailTemplateCanExecute(object arg)
         {
             return Options.EmailHostOptions.MailHostConfigurations.Any();
         }
 
-        private void OnCreateMailTemplateExecute(object id)
+        private void OnCreateMailTemplateExecute(object arg)
         {
             MailTemplateWrapper newMailTemplate = new MailTemplateWrapper(new MailTemplate());
             try
@@ -446,22 +446,22 @@ namespace Valsanix.Report.UI.ViewModels
         /// </summary>
         private MailHostConfigurationWrapper GetEmailHostConfigurationById(Guid guid)
         {
-            MailHostConfigurationWrapper library = Options.EmailHostOptions.MailHostConfigurations.FirstOrDefault(l => l.Id == guid);
-            if (library == null)
+            MailHostConfigurationWrapper mailHost = Options.EmailHostOptions.MailHostConfigurations.FirstOrDefault(h => h.Id == guid);
+            if (mailHost == null)
                 _dialogService.ShowError(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailHostConfigurationById_Error_Title"),
                                          string.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailHostConfigurationById_Error_Message"),
                                                        guid));
-            return library;
+            return mailHost;
         }
 
         private MailTemplateWrapper GetEmailTemplateById(Guid guid)
         {
-            MailTemplateWrapper library = Options.EmailHostOptions.MailTemplates.FirstOrDefault(l => l.Id == guid);
-            if (library == null)
+            MailTemplateWrapper mailTemplate = Options.EmailHostOptions.MailTemplates.FirstOrDefault(t => t.Id == guid);
+            if (mailTemplate == null)
                 _dialogService.ShowError(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailTemplateById_Error_Title"),
                                          string.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailTemplateById_Error_Message"),
                                                        guid));
-            return library;
+            return mailTemplate;
         }
 
         private LibraryFileWrapper GetLibraryById(Guid guid)
@@ -761,7 +761,7 @@ namespace Valsanix.Report.UI.ViewModels
                 if (!Options.LibraryOptions.LibraryFolderLocation.IsDirectoryWritable())
                     throw new UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_MoveExistingLibraryFiles_UnAuthorizedUserRight_Error_Message"),
                                                                                Options.LibraryOptions.LibraryFolderLocation));
-                var directoryTo = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
+                var originalLocation = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
                 var newLocation = Directory.CreateDirectory(Options.LibraryOptions.LibraryFolderLocation);
                 var tempLocation = CommonIoExtensions.GetTempPath();
 
@@ -769,7 +769,7 @@ namespace Valsanix.Report.UI.ViewModels
                 // folder to the new one, so a new location inside the old one does not copy into
                 // itself. The temporary folder is removed afterwards, but the original folder is
                 // left in place.
-                directoryTo.CopyAll(tempLocation);
+                originalLocation.CopyAll(tempLocation);
                 tempLocation.CopyAll(newLocation);
                 Directory.Delete(tempLocation.FullName, true);
             }
