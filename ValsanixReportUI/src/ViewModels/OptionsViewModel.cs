@@ -125,7 +125,7 @@ namespace Valsanix.Report.UI.ViewModels
 
         /// <summary>
         ///     Create new library. It starts a library creator. When the create finish it adds the
-        ///     library to the options list and save the options to the file.
+        ///     library to the options list.
         /// </summary>
         /// <param name="obj"></param>
         private void OnCreateNewLibraryExecute(object obj)
@@ -142,8 +142,7 @@ namespace Valsanix.Report.UI.ViewModels
         }
 
         /// <summary>
-        ///     Edit existing library. When the edit is successful save the options immediately.
-        ///     Library file is saved inside the creator.
+        ///     Edit existing library. Library file is saved inside the creator.
         /// </summary>
         /// <param name="id"></param>
         private void OnEditLibraryExecute(object id)
@@ -172,7 +171,7 @@ namespace Valsanix.Report.UI.ViewModels
         }
 
         /// <summary>
-        /// Delete a specific library and all the report informations into it.
+        /// Delete a specific library.
         /// </summary>
         /// <param name="id"></param>
         private void OnDeleteLibraryExecute(object id)
