@@ -237,7 +237,7 @@ namespace Valsanix.Report.UI.ViewModels
             return CanGoNext;
         }
 
-        private void OnNextWizardCommandExecute(object currentOrderId)
+        private void OnNextWizardCommandExecute(object obj)
         {
             CurrentWizardControl = _pages[++_pageIndex]();
             CurrentWizardControl.DataContext = Options;
@@ -265,14 +265,14 @@ namespace Valsanix.Report.UI.ViewModels
 
         private void OnCreateNewDataSourceExecute(object obj)
         {
-            // The dialog edits sc through the wrapper. An id is assigned and the connection added
-            // only when the result is valid, so a cancelled or incomplete entry leaves the list
-            // unchanged.
-            var sc = new ValsanixConnection();
-            _dialogService.ShowConnectionStringCreator(new ValsanixConnectionWrapper(sc) {ShowConnectionTypes = true});
-            if (!sc.IsValid()) return;
-            sc.Id = Options.DataSourcesOptions.Model.GetNewId();
-            Options.DataSourcesOptions.ValsanixConnections.Add(new ValsanixConnectionWrapper(sc));
+            // The dialog edits the connection through the wrapper. An id is assigned and it is
+            // added only when the result is valid, so a cancelled or incomplete entry leaves the
+            // list unchanged.
+            var connection = new ValsanixConnection();
+            _dialogService.ShowConnectionStringCreator(new ValsanixConnectionWrapper(connection) {ShowConnectionTypes = true});
+            if (!connection.IsValid()) return;
+            connection.Id = Options.DataSourcesOptions.Model.GetNewId();
+            Options.DataSourcesOptions.ValsanixConnections.Add(new ValsanixConnectionWrapper(connection));
         }
 
         private void OnEditLibraryExecute(object id)
@@ -332,8 +332,8 @@ namespace Valsanix.Report.UI.ViewModels
             var connectionId = (Guid)id;
             // An empty id is ignored without any message.
             if (connectionId == Guid.Empty) return;
-            var sc = Options.DataSourcesOptions.ValsanixConnections.FirstOrDefault(c => c.Id == connectionId);
-            if (sc == null)
+            var connection = Options.DataSourcesOptions.ValsanixConnections.FirstOrDefault(c => c.Id == connectionId);
+            if (connection == null)
             {
                 _dialogService.ShowError(
                     LocalizationExtentions.GetLocalizedValue<string>(
@@ -346,8 +346,8 @@ namespace Valsanix.Report.UI.ViewModels
             {
                 // The wrapper from the list is edited in place, so changes apply directly to
                 // Options.
-                sc.ShowConnectionTypes = true;
-                _dialogService.ShowConnectionStringCreator(sc);
+                connection.ShowConnectionTypes = true;
+                _dialogService.ShowConnectionStringCreator(connection);
             }
         }
 
@@ -445,14 +445,14 @@ namespace Valsanix.Report.UI.ViewModels
                     {
                         try
                         {
-                            var files = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
+                            var source = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
                             var dest = Directory.CreateDirectory(Options.LibraryOptions.LibraryFolderLocation);
 
                             // The files are copied to a temporary folder first and then to the
                             // destination. The temporary copy is deleted afterwards. The original
                             // folder is left in place.
                             var tempDir = CommonIoExtensions.GetTempPath();
-                            files.CopyAll(tempDir);
+                            source.CopyAll(tempDir);
                             tempDir.CopyAll(dest);
                             Directory.Delete(tempDir.FullName, true);
                         }
