@@ -203,15 +203,15 @@ namespace Valsanix.Report.UI.ViewModels
             this.IsValidating = true;
             // Validating is set around the await so the test command stays disabled while a test
             // is in progress.
-            ValidityResult valitityResult = await this.ConnectionSettings.Model.CanConnectAsync(_cancellationTokenSource.Token);
+            ValidityResult validityResult = await this.ConnectionSettings.Model.CanConnectAsync(_cancellationTokenSource.Token);
             this.IsValidating = false;
-            this.IsValid = valitityResult.IsValid;
+            this.IsValid = validityResult.IsValid;
 
             // An error is shown only when a failed test carries an exception; a plain failure just
             // leaves confirm disabled.
-            if (this.IsValid == false && valitityResult.Exception != null)
+            if (this.IsValid == false && validityResult.Exception != null)
                 this._dialogService.ShowError("ConnectionStringCreateViewModel_OnValidateExecute_Error_Title".GetLocalizedValue<string>(),
-                    valitityResult.Exception.Message);
+                    validityResult.Exception.Message);
 
             // Clearing the source disables the cancel command again after the test ends; the
             // commands are re-queried so the cancel button follows. A source that a browse has
