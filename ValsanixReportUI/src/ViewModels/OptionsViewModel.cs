@@ -34,7 +34,7 @@ namespace Valsanix.Report.UI.ViewModels
         /// <summary>
         /// Used by ProcessTheme when the selected accent name does not parse as a theme style.
         /// </summary>
-        private const StiOffice2013ThemeStyle FallbackThemeStyle = (StiOffice2013ThemeStyle)11;
+        private const StiOffice2013ThemeStyle FallbackThemeStyle = StiOffice2013ThemeStyle.Cobalt;
 
         private readonly IDialogService _dialogService;
         private readonly ILibraryFileDataService _libraryDataService;
@@ -125,7 +125,7 @@ namespace Valsanix.Report.UI.ViewModels
 
         /// <summary>
         ///     Create new library. It starts a library creator. When the create finish it adds the
-        ///     library to the options list and save the options to the file.
+        ///     library to the options list.
         /// </summary>
         /// <param name="obj"></param>
         private void OnCreateNewLibraryExecute(object obj)
@@ -142,8 +142,7 @@ namespace Valsanix.Report.UI.ViewModels
         }
 
         /// <summary>
-        ///     Edit existing library. When the edit is successful save the options immediately.
-        ///     Library file is saved inside the creator.
+        ///     Edit existing library. Library file is saved inside the creator.
         /// </summary>
         /// <param name="id"></param>
         private void OnEditLibraryExecute(object id)
@@ -172,7 +171,7 @@ namespace Valsanix.Report.UI.ViewModels
         }
 
         /// <summary>
-        /// Delete a specific library and all the report informations into it.
+        /// Delete a specific library.
         /// </summary>
         /// <param name="id"></param>
         private void OnDeleteLibraryExecute(object id)
@@ -279,7 +278,7 @@ namespace Valsanix.Report.UI.ViewModels
             Options.DataSourcesOptions.ValsanixConnections.Remove(datasource);
         }
 
-        private void OnCreateMailHostExecute(object id)
+        private void OnCreateMailHostExecute(object arg)
         {
             MailHostConfigurationWrapper newMailHost = new MailHostConfigurationWrapper(new MailHostConfiguration());
             try
@@ -367,12 +366,12 @@ namespace Valsanix.Report.UI.ViewModels
         /// <summary>
         /// Templates need a mail host, so creation is blocked until at least one host exists.
         /// </summary>
-        private bool OnCreateMailTemplateCanExecute(object id)
+        private bool OnCreateMailTemplateCanExecute(object arg)
         {
             return Options.EmailHostOptions.MailHostConfigurations.Any();
         }
 
-        private void OnCreateMailTemplateExecute(object id)
+        private void OnCreateMailTemplateExecute(object arg)
         {
             MailTemplateWrapper newMailTemplate = new MailTemplateWrapper(new MailTemplate());
             try
@@ -446,22 +445,22 @@ namespace Valsanix.Report.UI.ViewModels
         /// </summary>
         private MailHostConfigurationWrapper GetEmailHostConfigurationById(Guid guid)
         {
-            MailHostConfigurationWrapper library = Options.EmailHostOptions.MailHostConfigurations.FirstOrDefault(l => l.Id == guid);
-            if (library == null)
+            MailHostConfigurationWrapper mailHost = Options.EmailHostOptions.MailHostConfigurations.FirstOrDefault(h => h.Id == guid);
+            if (mailHost == null)
                 _dialogService.ShowError(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailHostConfigurationById_Error_Title"),
                                          string.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailHostConfigurationById_Error_Message"),
                                                        guid));
-            return library;
+            return mailHost;
         }
 
         private MailTemplateWrapper GetEmailTemplateById(Guid guid)
         {
-            MailTemplateWrapper library = Options.EmailHostOptions.MailTemplates.FirstOrDefault(l => l.Id == guid);
-            if (library == null)
+            MailTemplateWrapper mailTemplate = Options.EmailHostOptions.MailTemplates.FirstOrDefault(t => t.Id == guid);
+            if (mailTemplate == null)
                 _dialogService.ShowError(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailTemplateById_Error_Title"),
                                          string.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_GetEmailTemplateById_Error_Message"),
                                                        guid));
-            return library;
+            return mailTemplate;
         }
 
         private LibraryFileWrapper GetLibraryById(Guid guid)
@@ -610,7 +609,7 @@ namespace Valsanix.Report.UI.ViewModels
                 if (!Enum.TryParse(Options.ColorSchemeOptions.DefaultAccent, true, out StiOffice2013ThemeStyle selectedTheme))
                     selectedTheme = FallbackThemeStyle;
 
-                StiThemesHelper.SetOffice2013ThemeInfo(default(StiOffice2013Theme), selectedTheme);
+                StiThemesHelper.SetOffice2013ThemeInfo(StiOffice2013Theme.White, selectedTheme);
                 _eventAggregator.GetEvent<ColorChangedEvent>().Publish(true);
             }
             catch (Exception ex)
@@ -740,7 +739,7 @@ namespace Valsanix.Report.UI.ViewModels
                 // The write check comes before the directory is created. Access errors are wrapped
                 // in a localized exception for ProcessLibrariesChanges to show.
                 if (!Options.LibraryOptions.LibraryFolderLocation.IsDirectoryWritable())
-                    throw new System.UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_CreateNewLibraryFolderLocation_UnAuthorizedUserRight_Error_Message"),
+                    throw new UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_CreateNewLibraryFolderLocation_UnAuthorizedUserRight_Error_Message"),
                                                                                Options.LibraryOptions.LibraryFolderLocation));
 
                 Directory.CreateDirectory(Options.LibraryOptions.LibraryFolderLocation);
@@ -759,9 +758,9 @@ namespace Valsanix.Report.UI.ViewModels
                 // localized access error caught below, and ProcessLibrariesChanges then puts the
                 // original folder value back.
                 if (!Options.LibraryOptions.LibraryFolderLocation.IsDirectoryWritable())
-                    throw new System.UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_MoveExistingLibraryFiles_UnAuthorizedUserRight_Error_Message"),
+                    throw new UnauthorizedAccessException(String.Format(LocalizationExtentions.GetLocalizedValue<string>("OptionsViewModel_MoveExistingLibraryFiles_UnAuthorizedUserRight_Error_Message"),
                                                                                Options.LibraryOptions.LibraryFolderLocation));
-                var directoryTo = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
+                var originalLocation = new DirectoryInfo(Options.LibraryOptions.LibraryFolderLocationOriginalValue);
                 var newLocation = Directory.CreateDirectory(Options.LibraryOptions.LibraryFolderLocation);
                 var tempLocation = CommonIoExtensions.GetTempPath();
 
@@ -769,7 +768,7 @@ namespace Valsanix.Report.UI.ViewModels
                 // folder to the new one, so a new location inside the old one does not copy into
                 // itself. The temporary folder is removed afterwards, but the original folder is
                 // left in place.
-                directoryTo.CopyAll(tempLocation);
+                originalLocation.CopyAll(tempLocation);
                 tempLocation.CopyAll(newLocation);
                 Directory.Delete(tempLocation.FullName, true);
             }
