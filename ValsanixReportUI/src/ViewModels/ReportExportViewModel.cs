@@ -253,7 +253,7 @@ namespace Valsanix.Report.UI.ViewModels
         {
             // The destination is required for data exports and for template exports to a file. A
             // template export to the repository needs no folder.
-            if (IsDataExport || (IsFileExport && !IsDataExport))
+            if (IsDataExport || IsFileExport)
             {
                 if (string.IsNullOrWhiteSpace(Destination))
                     yield return
