@@ -149,9 +149,9 @@ namespace Valsanix.Report.UI.ViewModels
             if (!IsProcessing)
                 return;
 
-            MessageDialogResult rs = _dialogService.ShowYesNoDialog(LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message_Title"), LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message"), MessageDialogType.Information);
+            MessageDialogResult result = _dialogService.ShowYesNoDialog(LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message_Title"), LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message"), MessageDialogType.Information);
 
-            e.Cancel = (rs == MessageDialogResult.No);
+            e.Cancel = result == MessageDialogResult.No;
 
 
         }
