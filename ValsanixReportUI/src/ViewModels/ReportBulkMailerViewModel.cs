@@ -418,8 +418,7 @@ namespace Valsanix.Report.UI.ViewModels
 
         private string GetTempPath()
         {
-            var path = CommonIoExtensions.GetTempPath();
-            return path.FullName;
+            return CommonIoExtensions.GetTempPath().FullName;
         }
 
         /// <summary>
