@@ -403,8 +403,8 @@ namespace Valsanix.Report.UI.ViewModels
             Validator.TryValidateObject(this, context, results, true);
             if (results.Any())
             {
-                var propertieNames = results.SelectMany(r => r.MemberNames).Distinct().ToList();
-                foreach (var propertyName in propertieNames)
+                var propertyNames = results.SelectMany(r => r.MemberNames).Distinct().ToList();
+                foreach (var propertyName in propertyNames)
                 {
                     Errors[propertyName] = results.Where(r => r.MemberNames.Contains(propertyName)).Select(r => r.ErrorMessage).Distinct().ToList();
                     OnErrorsChanged(propertyName);
