@@ -149,9 +149,9 @@ namespace Valsanix.Report.UI.ViewModels
             if (!IsProcessing)
                 return;
 
-            MessageDialogResult rs = _dialogService.ShowYesNoDialog(LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message_Title"), LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message"), MessageDialogType.Information);
+            MessageDialogResult result = _dialogService.ShowYesNoDialog(LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message_Title"), LocalizationExtentions.GetLocalizedValue<string>("ReportExportViewModel_Closing_Message"), MessageDialogType.Information);
 
-            e.Cancel = (rs == MessageDialogResult.No);
+            e.Cancel = result == MessageDialogResult.No;
 
 
         }
@@ -253,7 +253,7 @@ namespace Valsanix.Report.UI.ViewModels
         {
             // The destination is required for data exports and for template exports to a file. A
             // template export to the repository needs no folder.
-            if (IsDataExport || (IsFileExport && !IsDataExport))
+            if (IsDataExport || IsFileExport)
             {
                 if (string.IsNullOrWhiteSpace(Destination))
                     yield return
