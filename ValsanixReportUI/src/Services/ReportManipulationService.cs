@@ -406,12 +406,12 @@ namespace Valsanix.Report.UI.Services
         /// Sets the connection to first matching connection.
         /// </summary>
         /// <param name="library">The library.</param>
-        /// <param name="importReport">The import report.</param>
-        private void SetConnectionToFirstMatchingConnection(LibraryFile library, ReportExport importReport)
+        /// <param name="reportExport">The imported report export.</param>
+        private void SetConnectionToFirstMatchingConnection(LibraryFile library, ReportExport reportExport)
         {
             var matches = _optionsDataService.Options.DataSourcesOptions.ValsanixConnections.Select(c => new ValsanixConnectionWrapper(c)).ToList();
             // First throws when the library holds no report with this Id.
-            var reportInformation = new ReportInformationFileWrapper(library.ReportInformations.First(r => r.Id == importReport.ReportInformation.Id));
+            var reportInformation = new ReportInformationFileWrapper(library.ReportInformations.First(r => r.Id == reportExport.ReportInformation.Id));
 
             // Get matches
             foreach (var connection in reportInformation.ValsanixConnections.Where(c => c.ConnectionType != ReportSqlConnectionType.UNKNOWN && matches.All(m => m.Id != c.Id)))
@@ -501,24 +501,24 @@ namespace Valsanix.Report.UI.Services
         /// </summary>
         /// <param name="report">The report.</param>
         /// <param name="connectionName">Name of the connection.</param>
-        private void GetDatabaseDataSource(StiReport report, string connectionName, string connection)
+        private void GetDatabaseDataSource(StiReport report, string connectionName, string connectionString)
         {
-            var views = _sqlViewService.GetViewDefinitions(connection);
+            var views = _sqlViewService.GetViewDefinitions(connectionString);
             // Duplicate views are skipped using the comparer so a data source name is added only
             // once.
             foreach (var viewDefinition in views.Distinct(new ViewDefinitionComparer()))
             {
                 // Create data source
-                var team = new StiSqlSource(connectionName, viewDefinition.Name, viewDefinition.Name,
+                var dataSource = new StiSqlSource(connectionName, viewDefinition.Name, viewDefinition.Name,
                     $"SELECT * FROM [{viewDefinition.Schema?.Replace("]", "]]")}].[{viewDefinition.Name?.Replace("]", "]]")}]");
 
                 // Add column collection
                 foreach (var columnDefinition in viewDefinition.ColumnDefinitions)
                 {
-                    team.Columns.Add(columnDefinition.Name, columnDefinition.Type);
+                    dataSource.Columns.Add(columnDefinition.Name, columnDefinition.Type);
                 }
 
-                report.DataSources.Add(team);
+                report.DataSources.Add(dataSource);
             }
 
             // Add relations
@@ -532,13 +532,13 @@ namespace Valsanix.Report.UI.Services
                     var name = $"{link.Name ?? $"{view.Name}"}";
                     var nameInSource = name;
                     var alias = name;
-                    var masterSourceName = report.DataSources[view.Name];
-                    var detailSourceName = report.DataSources[link.View];
+                    var masterSource = report.DataSources[view.Name];
+                    var detailSource = report.DataSources[link.View];
                     // Both sides follow the column pairs sorted by their From name, so each parent
                     // column stays with its own child column.
                     var parentNames = link.Columns.OrderBy(c => c.From).Select(c => c.From).ToArray();
                     var childNames = link.Columns.OrderBy(c => c.From).Select(c => c.To).ToArray();
-                    var relation = new StiDataRelation($"{link.View}{alias}", nameInSource, alias, masterSourceName, detailSourceName, parentNames, childNames);
+                    var relation = new StiDataRelation($"{link.View}{alias}", nameInSource, alias, masterSource, detailSource, parentNames, childNames);
                     report.Dictionary.Relations.Add(relation);
                 }
             }
