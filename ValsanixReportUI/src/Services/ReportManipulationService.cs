@@ -214,7 +214,7 @@ namespace Valsanix.Report.UI.Services
             reportInformationFile.MailTemplateId = Guid.Empty;
             // The save path is rebuilt from the target library and the report Id, so the file name
             // is "<Id>.mrt" whatever path the export carried.
-            reportInformationFile.SavePath = Path.Combine(library.ReportSavePath, $"{reportInformationFile.Id}{".mrt"}");
+            reportInformationFile.SavePath = Path.Combine(library.ReportSavePath, $"{reportInformationFile.Id}.mrt");
             SaveTemplateToFile(stiReport, reportInformationFile);
 
             return reportInformationFile;
@@ -228,7 +228,7 @@ namespace Valsanix.Report.UI.Services
         public void ExportReportToFile(ReportExportWrapper reportExport, string destination)
         {
             // Combine path
-            var filename = $"{reportExport.ReportInformation.Name}{".arx"}";
+            var filename = $"{reportExport.ReportInformation.Name}.arx";
             var path = Path.Combine(destination, filename);
 
             // File already exists
@@ -392,10 +392,10 @@ namespace Valsanix.Report.UI.Services
             _libraryFileDataService.SaveLibrary(file);
 
             // Import all arx files
-            var rootFolder = Path.Combine(CommonIoExtensions.GetApplicationPath());
+            var rootFolder = CommonIoExtensions.GetApplicationPath();
             // Every .arx file under the application folder and its subfolders is imported, and
             // existing reports are skipped because bypassing is forced.
-            var files = new DirectoryInfo(rootFolder).GetFiles($"*{".arx"}", SearchOption.AllDirectories);
+            var files = new DirectoryInfo(rootFolder).GetFiles("*.arx", SearchOption.AllDirectories);
             foreach (var providedReport in files)
             {
                 ImportReport(file, providedReport.FullName, true);
@@ -529,7 +529,7 @@ namespace Valsanix.Report.UI.Services
                     // A link without a name falls back to the master view name, and the relation
                     // key is the detail view name followed by that alias, for example "Orders" +
                     // "Customers" gives "OrdersCustomers".
-                    var name = $"{link.Name ?? $"{view.Name}"}";
+                    var name = link.Name ?? $"{view.Name}";
                     var nameInSource = name;
                     var alias = name;
                     var masterSource = report.DataSources[view.Name];
