@@ -296,7 +296,7 @@ namespace Valsanix.Report.UI.Services
         /// </summary>
         public string ShowFolderBrowse(string title)
         {
-            string filename = null;
+            string folder = null;
             _dispatchService.Invoke(() =>
             {
                 var dlg = new CommonOpenFileDialog
@@ -313,17 +313,17 @@ namespace Valsanix.Report.UI.Services
                 };
                 // On cancel the last folder is returned as is, so a cancelled pick cannot be told
                 // apart from picking that same folder.
-                filename = dlg.ShowDialog(Application.Current.MainWindow) == CommonFileDialogResult.Ok
+                folder = dlg.ShowDialog(Application.Current.MainWindow) == CommonFileDialogResult.Ok
                     ? dlg.FileName
                     : _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory;
                 // Saves even on cancel when a last folder exists, rewriting the same value.
-                if (!string.IsNullOrWhiteSpace(filename))
+                if (!string.IsNullOrWhiteSpace(folder))
                 {
-                    _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory = filename;
+                    _optionsDataService.Options.GeneralOptions.FileOpenLastDirectory = folder;
                     _optionsDataService.SaveToFile(_optionsDataService.Options);
                 }
             });
-            return filename;
+            return folder;
         }
 
         public async Task<string> ShowFolderBrowseAsync(string title)
