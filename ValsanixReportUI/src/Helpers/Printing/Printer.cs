@@ -34,7 +34,7 @@ namespace Valsanix.Report.UI.Helpers.Printing
         /// Shows the printer driver's own settings dialog and writes the result back into both the
         /// printer settings and its default page settings.
         /// </summary>
-        public static System.Windows.Forms.DialogResult EditPrinterSettings(this PrinterSettings printerSettings, System.Windows.Window window = null)
+        public static System.Windows.Forms.DialogResult EditPrinterSettings(this PrinterSettings printerSettings, Window window = null)
         {
             System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.DialogResult.Cancel;
 
