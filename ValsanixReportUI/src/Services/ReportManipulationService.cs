@@ -214,7 +214,7 @@ namespace Valsanix.Report.UI.Services
             reportInformationFile.MailTemplateId = Guid.Empty;
             // The save path is rebuilt from the target library and the report Id, so the file name
             // is "<Id>.mrt" whatever path the export carried.
-            reportInformationFile.SavePath = Path.Combine(library.ReportSavePath, $"{reportInformationFile.Id}{".mrt"}");
+            reportInformationFile.SavePath = Path.Combine(library.ReportSavePath, $"{reportInformationFile.Id}.mrt");
             SaveTemplateToFile(stiReport, reportInformationFile);
 
             return reportInformationFile;
@@ -228,7 +228,7 @@ namespace Valsanix.Report.UI.Services
         public void ExportReportToFile(ReportExportWrapper reportExport, string destination)
         {
             // Combine path
-            var filename = $"{reportExport.ReportInformation.Name}{".arx"}";
+            var filename = $"{reportExport.ReportInformation.Name}.arx";
             var path = Path.Combine(destination, filename);
 
             // File already exists
@@ -392,10 +392,10 @@ namespace Valsanix.Report.UI.Services
             _libraryFileDataService.SaveLibrary(file);
 
             // Import all arx files
-            var rootFolder = Path.Combine(CommonIoExtensions.GetApplicationPath());
+            var rootFolder = CommonIoExtensions.GetApplicationPath();
             // Every .arx file under the application folder and its subfolders is imported, and
             // existing reports are skipped because bypassing is forced.
-            var files = new DirectoryInfo(rootFolder).GetFiles($"*{".arx"}", SearchOption.AllDirectories);
+            var files = new DirectoryInfo(rootFolder).GetFiles("*.arx", SearchOption.AllDirectories);
             foreach (var providedReport in files)
             {
                 ImportReport(file, providedReport.FullName, true);
@@ -406,12 +406,12 @@ namespace Valsanix.Report.UI.Services
         /// Sets the connection to first matching connection.
         /// </summary>
         /// <param name="library">The library.</param>
-        /// <param name="importReport">The import report.</param>
-        private void SetConnectionToFirstMatchingConnection(LibraryFile library, ReportExport importReport)
+        /// <param name="reportExport">The imported report export.</param>
+        private void SetConnectionToFirstMatchingConnection(LibraryFile library, ReportExport reportExport)
         {
             var matches = _optionsDataService.Options.DataSourcesOptions.ValsanixConnections.Select(c => new ValsanixConnectionWrapper(c)).ToList();
             // First throws when the library holds no report with this Id.
-            var reportInformation = new ReportInformationFileWrapper(library.ReportInformations.First(r => r.Id == importReport.ReportInformation.Id));
+            var reportInformation = new ReportInformationFileWrapper(library.ReportInformations.First(r => r.Id == reportExport.ReportInformation.Id));
 
             // Get matches
             foreach (var connection in reportInformation.ValsanixConnections.Where(c => c.ConnectionType != ReportSqlConnectionType.UNKNOWN && matches.All(m => m.Id != c.Id)))
@@ -501,24 +501,24 @@ namespace Valsanix.Report.UI.Services
         /// </summary>
         /// <param name="report">The report.</param>
         /// <param name="connectionName">Name of the connection.</param>
-        private void GetDatabaseDataSource(StiReport report, string connectionName, string connection)
+        private void GetDatabaseDataSource(StiReport report, string connectionName, string connectionString)
         {
-            var views = _sqlViewService.GetViewDefinitions(connection);
+            var views = _sqlViewService.GetViewDefinitions(connectionString);
             // Duplicate views are skipped using the comparer so a data source name is added only
             // once.
             foreach (var viewDefinition in views.Distinct(new ViewDefinitionComparer()))
             {
                 // Create data source
-                var team = new StiSqlSource(connectionName, viewDefinition.Name, viewDefinition.Name,
+                var dataSource = new StiSqlSource(connectionName, viewDefinition.Name, viewDefinition.Name,
                     $"SELECT * FROM [{viewDefinition.Schema?.Replace("]", "]]")}].[{viewDefinition.Name?.Replace("]", "]]")}]");
 
                 // Add column collection
                 foreach (var columnDefinition in viewDefinition.ColumnDefinitions)
                 {
-                    team.Columns.Add(columnDefinition.Name, columnDefinition.Type);
+                    dataSource.Columns.Add(columnDefinition.Name, columnDefinition.Type);
                 }
 
-                report.DataSources.Add(team);
+                report.DataSources.Add(dataSource);
             }
 
             // Add relations
@@ -529,16 +529,16 @@ namespace Valsanix.Report.UI.Services
                     // A link without a name falls back to the master view name, and the relation
                     // key is the detail view name followed by that alias, for example "Orders" +
                     // "Customers" gives "OrdersCustomers".
-                    var name = $"{link.Name ?? $"{view.Name}"}";
+                    var name = link.Name ?? $"{view.Name}";
                     var nameInSource = name;
                     var alias = name;
-                    var masterSourceName = report.DataSources[view.Name];
-                    var detailSourceName = report.DataSources[link.View];
+                    var masterSource = report.DataSources[view.Name];
+                    var detailSource = report.DataSources[link.View];
                     // Both sides follow the column pairs sorted by their From name, so each parent
                     // column stays with its own child column.
                     var parentNames = link.Columns.OrderBy(c => c.From).Select(c => c.From).ToArray();
                     var childNames = link.Columns.OrderBy(c => c.From).Select(c => c.To).ToArray();
-                    var relation = new StiDataRelation($"{link.View}{alias}", nameInSource, alias, masterSourceName, detailSourceName, parentNames, childNames);
+                    var relation = new StiDataRelation($"{link.View}{alias}", nameInSource, alias, masterSource, detailSource, parentNames, childNames);
                     report.Dictionary.Relations.Add(relation);
                 }
             }
