@@ -140,10 +140,10 @@ namespace Valsanix.Report.UI.ViewModels
                                                       SortDirection = ListSortDirection.Ascending
                                                   })
                                      .ToList();
-            foreach (var libraryFileWaFileWrapper in LibraryWrappers)
+            foreach (var libraryWrapper in LibraryWrappers)
             {
-                libraryFileWaFileWrapper.OrderByValues = new ChangeTrackingCollection<OrderByValueWrapper>(orderByValues.Select(v => new OrderByValueWrapper(v)));
-                libraryFileWaFileWrapper.SelectedOrderByValue = libraryFileWaFileWrapper.OrderByValues.FirstOrDefault();
+                libraryWrapper.OrderByValues = new ChangeTrackingCollection<OrderByValueWrapper>(orderByValues.Select(v => new OrderByValueWrapper(v)));
+                libraryWrapper.SelectedOrderByValue = libraryWrapper.OrderByValues.FirstOrDefault();
             }
             ConfigureReportInformationCommand = new DelegateCommand(OnConfigureReportInformationExecute);
             PrintReportInformationCommand = new DelegateCommand(OnPrintReportInformationExecute, OnPrintReportInformationCanExecute);
@@ -181,12 +181,12 @@ namespace Valsanix.Report.UI.ViewModels
         /// </summary>
         public void Save()
         {
-            var sResult = _dialogService.ShowSavePrompt();
+            var promptResult = _dialogService.ShowSavePrompt();
             var selected = SelectedLibraryWrapper;
             foreach (var library in LibraryWrappers.Where(l => l.IsChanged).ToList())
             {
                 SelectedLibraryWrapper = library;
-                if (sResult == MessageDialogResult.Yes)
+                if (promptResult == MessageDialogResult.Yes)
                     OnApplyChangesExecute(null);
                 else
                     OnRejectChangesExecute(null);
@@ -200,13 +200,13 @@ namespace Valsanix.Report.UI.ViewModels
 
         private void OnLanguageChanged(bool obj) => SetReportInformationCommandLanguage();
 
-        private void OnLibraryDeletedEvent(LibraryFileWrapper libraryFileWaFileWrapper)
+        private void OnLibraryDeletedEvent(LibraryFileWrapper libraryFileWrapper)
         {
-            if (libraryFileWaFileWrapper == null)
+            if (libraryFileWrapper == null)
                 return;
             // Matched by Id rather than reference because the event may carry a different wrapper
             // instance for the same library.
-            var libraryFileToBeRemoved = LibraryWrappers.FirstOrDefault(l => l.Id == libraryFileWaFileWrapper.Id);
+            var libraryFileToBeRemoved = LibraryWrappers.FirstOrDefault(l => l.Id == libraryFileWrapper.Id);
             if (libraryFileToBeRemoved != null)
                 LibraryWrappers.Remove(libraryFileToBeRemoved);
             // Accepting changes stops the removal of a deleted library from counting as an unsaved
