@@ -330,7 +330,7 @@ namespace Valsanix.Report.UI.ViewModels
         {
             // Already on the menu: re-entering would overwrite the previous control with the menu
             // itself and lose the way back to the report.
-            if (IsMenuOpened && CurrentTransitionControl is IUcMainMenu)
+            if (CurrentTransitionControl is IUcMainMenu)
                 return;
 
             IMainMenuViewModel viewModel;
@@ -349,14 +349,14 @@ namespace Valsanix.Report.UI.ViewModels
             // The flags describe the control the menu now covers, so the menu can offer saving or
             // returning to the designer.
             var opennedDataContext = _previouseLoadedControl?.DataContext as ISave;
-            viewModel.ReportNeedSaving = opennedDataContext == null ? false : opennedDataContext.NeedSaving;
+            viewModel.ReportNeedSaving = opennedDataContext != null && opennedDataContext.NeedSaving;
             viewModel.IsDesignerOpened = _previouseLoadedControl is IUcStimulsoftReportDesigner;
 
             control.DataContext = viewModel;
             CurrentTransitionControl = control;
             _eventAggregator.GetEvent<MainMenuChange>().Publish(MainMenuViewModel.SelectedMenu.Library);
 
-            _log.Debug($"Menu Loaded");
+            _log.Debug("Menu Loaded");
         }
 
         private void ShowWizard()
@@ -365,7 +365,7 @@ namespace Valsanix.Report.UI.ViewModels
             CurrentTransitionControl = _iocService.GetView<IUcWizard>();
             CurrentTransitionControl.DataContext = viewModel;
 
-            _log.Debug($"Wizard Loaded");
+            _log.Debug("Wizard Loaded");
 
         }
 
