@@ -54,10 +54,9 @@ namespace Valsanix.Report.UI.ViewModels
             CreateCommand = new DelegateCommand(OnCreateExecute, OnCreateCanExecute);
             CreateNewLibraryCommand = new DelegateCommand(OnCreateNewLibraryExecute, null);
 
-            List<LibraryListItem> lib = _libraryDataService.GetLibraryNames();
             NewReportCreate = new ReportCreateNewWrapper(new ReportCreateNew
             {
-                LibraryList = lib,
+                LibraryList = _libraryDataService.GetLibraryNames(),
                 ReportInformation = new ReportInformationFile()
             });
             // IsValid changes re-query CreateCommand's CanExecute; choosing a library reloads its
@@ -75,8 +74,8 @@ namespace Valsanix.Report.UI.ViewModels
                         c => new ValsanixConnectionWrapper(c)));
             // Preselects the library only when exactly one exists; with none or several the user
             // must choose.
-            NewReportCreate.SelectedLibrary = NewReportCreate?.LibraryList.Count == 1
-                ? (NewReportCreate?.LibraryList.First())
+            NewReportCreate.SelectedLibrary = NewReportCreate.LibraryList.Count == 1
+                ? NewReportCreate.LibraryList.First()
                 : null;
 
             //Add None MailTemplate
@@ -161,7 +160,7 @@ namespace Valsanix.Report.UI.ViewModels
             // ".mrt" under the library's ReportSavePath.
             NewReportCreate.ReportInformation.SavePath =
                 Path.Combine(library.ReportSavePath,
-                    $"{NewReportCreate.ReportInformation.Id}{".mrt"}");
+                    $"{NewReportCreate.ReportInformation.Id}.mrt");
             NewReportCreate.ReportInformation.AcceptChanges();
 
             try
