@@ -70,8 +70,8 @@ namespace Valsanix.Report.UI.ViewModels
             if (reportInformationFile == null) throw new ArgumentNullException(nameof(reportInformationFile));
 
             var mailTemplates = _optionsDataService.Options.EmailHostOptions.MailTemplates.Select(t => new MailTemplateWrapper(t)).ToList();
-            // The empty-Guid entry is only added when real templates exist. Line 87 never matches
-            // it, so an empty selection stands for "none".
+            // The empty-Guid entry is only added when real templates exist. The SelectedMailTemplate
+            // lookup below never matches it, so an empty selection stands for "none".
             if (mailTemplates.Any()) mailTemplates.Insert(0, new MailTemplateWrapper(new MailTemplate { Id = Guid.Empty, Name = "General_None".GetLocalizedValue<string>() }));
 
             EditedReport = new ReportEditWrapper(new ReportEdit())
@@ -118,8 +118,8 @@ namespace Valsanix.Report.UI.ViewModels
                     // show warning about the fact that if the datasource has been removed - there's a chance the report will stop working
                     if (args.PropertyName == nameof(reportDataSource.IsSelected) && !reportDataSource.IsSelected)
                     {
-                        // Unlike line 91, this ignores the saved tick state, so unticking any
-                        // source the report lists raises the warning.
+                        // Unlike the initial selection above, this ignores the saved tick state, so
+                        // unticking any source the report lists raises the warning.
                         var isCurrentReportDataSourceLocal = reportInformationFile.ValsanixConnections.Any(c => c.Id == reportDataSource.Id); // current saved datasource - no matter ticked or not
 
                         if (isCurrentReportDataSourceLocal)
@@ -201,7 +201,7 @@ namespace Valsanix.Report.UI.ViewModels
             // Newly ticked sources are added to the report. Existing ones get their pending swap
             // copied over, and a null swap clears an earlier one. Unticked existing sources are
             // not removed here.
-            foreach (var reportDataSource in EditedReport.DataSources) // 1) swapping data sources -> copying from temp to actual
+            foreach (var reportDataSource in EditedReport.DataSources) // swapping data sources -> copying from temp to actual
             {
                 var existingSameDataSource = EditedReport.ReportInformation.ValsanixConnections.FirstOrDefault(c => c.Id == reportDataSource.Id);
 
