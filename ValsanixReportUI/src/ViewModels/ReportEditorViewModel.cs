@@ -154,8 +154,8 @@ namespace Valsanix.Report.UI.ViewModels
             var idToChange = (Guid)objects[0];
             // SwapWith, when set, replaces the row's own id, so picking the entry already chosen
             // as its swap is disabled. First throws if the row id is not in DataSources.
-            var indWith = (Guid?)EditedReport.DataSources.First(c => c.Id == idToChange).SwapWith?.Id;
-            idToChange = indWith ?? idToChange;
+            var swapWithId = EditedReport.DataSources.First(c => c.Id == idToChange).SwapWith?.Id;
+            idToChange = swapWithId ?? idToChange;
             var idToCompare = (Guid)objects[1];
             return idToChange != idToCompare;
         }
@@ -167,24 +167,24 @@ namespace Valsanix.Report.UI.ViewModels
             var idToChange = (Guid)objects[0];
             var idToChangeWith = (Guid)objects[1];
             var item = EditedReport.DataSources.First(c => c.Id == idToChange);
-            var itemTracker = EditedReport.DataSources.First(c => c.Id == idToChangeWith); // a child item that we will swap with
+            var itemToChangeWith = EditedReport.DataSources.First(c => c.Id == idToChangeWith); // a child item that we will swap with
             // Choosing the row's own id from its swap list clears the swap instead of pointing the
             // row at itself.
-            var reselectTheSame = itemTracker.Equals(item); // the user wants to reselect the same item from start
+            var reselectTheSame = itemToChangeWith.Equals(item); // the user wants to reselect the same item from start
 
             // The previously chosen partner was locked when picked, so it is unlocked before the
             // swap is cleared or moved to another partner.
             if (item.SwapWith != null)
                 item.SwapWith.CanBeSelected = true; // the old partner is released to be selectable again
 
-            item.SwapWith = !reselectTheSame ? itemTracker : null;
+            item.SwapWith = !reselectTheSame ? itemToChangeWith : null;
 
             // A swap partner is unticked and locked so the same source cannot be both the
             // replacement and a separately added source.
             if (item.SwapWith != null)
             {
-                itemTracker.IsSelected = false;
-                itemTracker.CanBeSelected = false;
+                itemToChangeWith.IsSelected = false;
+                itemToChangeWith.CanBeSelected = false;
             }
 
             // SwapWith changed, so Ok and every row's swap entries must re-query CanExecute.
