@@ -164,7 +164,7 @@ namespace Valsanix.Report.UI.ViewModels
             if (Report != null)
             {
                 Report.IsStopped = true;
-                Report?.Dispose();
+                Report.Dispose();
                 Report = null;
             }
         }
