@@ -83,8 +83,6 @@ namespace Valsanix.Report.UI.ViewModels
             // keeps the current report and state.
             if (reportInformationFile == null || ReportInformationFile?.Id == reportInformationFile.Id)
                 return false;
-            if (ReportInformationFile?.Id == reportInformationFile.Id)
-                return true;
 
             // Set before rendering so the loading message and the title event can use the file
             // name; a failed load puts back the file of the report still shown.
@@ -156,7 +154,7 @@ namespace Valsanix.Report.UI.ViewModels
             if (Report != null)
             {
                 Report.IsStopped = true;
-                Report?.Dispose();
+                Report.Dispose();
                 Report = null;
             }
         }
