@@ -156,7 +156,7 @@ namespace Valsanix.Report.UI.ViewModels
             // Before any switch, the screen being left is saved if its data context implements
             // ISave and reports NeedSaving, so pending edits are written before the view is
             // replaced. This runs even when the target is the same screen or an action like Exit.
-            if (CurrentMenuTransitionControl?.DataContext is ISave && ((ISave)CurrentMenuTransitionControl.DataContext).NeedSaving) ((ISave)CurrentMenuTransitionControl.DataContext).Save();
+            if (CurrentMenuTransitionControl?.DataContext is ISave save && save.NeedSaving) save.Save();
             switch (selectedMenu)
             {
                 case SelectedMenu.Library:
