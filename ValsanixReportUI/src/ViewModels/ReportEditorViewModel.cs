@@ -70,8 +70,8 @@ namespace Valsanix.Report.UI.ViewModels
             if (reportInformationFile == null) throw new ArgumentNullException(nameof(reportInformationFile));
 
             var mailTemplates = _optionsDataService.Options.EmailHostOptions.MailTemplates.Select(t => new MailTemplateWrapper(t)).ToList();
-            // The empty-Guid entry is only added when real templates exist. Line 87 never matches
-            // it, so an empty selection stands for "none".
+            // The empty-Guid entry is only added when real templates exist. The SelectedMailTemplate
+            // lookup below never matches it, so an empty selection stands for "none".
             if (mailTemplates.Any()) mailTemplates.Insert(0, new MailTemplateWrapper(new MailTemplate { Id = Guid.Empty, Name = "General_None".GetLocalizedValue<string>() }));
 
             EditedReport = new ReportEditWrapper(new ReportEdit())
@@ -118,8 +118,8 @@ namespace Valsanix.Report.UI.ViewModels
                     // show warning about the fact that if the datasource has been removed - there's a chance the report will stop working
                     if (args.PropertyName == nameof(reportDataSource.IsSelected) && !reportDataSource.IsSelected)
                     {
-                        // Unlike line 91, this ignores the saved tick state, so unticking any
-                        // source the report lists raises the warning.
+                        // Unlike the initial selection above, this ignores the saved tick state, so
+                        // unticking any source the report lists raises the warning.
                         var isCurrentReportDataSourceLocal = reportInformationFile.ValsanixConnections.Any(c => c.Id == reportDataSource.Id); // current saved datasource - no matter ticked or not
 
                         if (isCurrentReportDataSourceLocal)
@@ -154,8 +154,8 @@ namespace Valsanix.Report.UI.ViewModels
             var idToChange = (Guid)objects[0];
             // SwapWith, when set, replaces the row's own id, so picking the entry already chosen
             // as its swap is disabled. First throws if the row id is not in DataSources.
-            var indWith = (Guid?)EditedReport.DataSources.First(c => c.Id == idToChange).SwapWith?.Id;
-            idToChange = indWith ?? idToChange;
+            var swapWithId = EditedReport.DataSources.First(c => c.Id == idToChange).SwapWith?.Id;
+            idToChange = swapWithId ?? idToChange;
             var idToCompare = (Guid)objects[1];
             return idToChange != idToCompare;
         }
@@ -167,24 +167,24 @@ namespace Valsanix.Report.UI.ViewModels
             var idToChange = (Guid)objects[0];
             var idToChangeWith = (Guid)objects[1];
             var item = EditedReport.DataSources.First(c => c.Id == idToChange);
-            var itemTracker = EditedReport.DataSources.First(c => c.Id == idToChangeWith); // a child item that we will swap with
+            var itemToChangeWith = EditedReport.DataSources.First(c => c.Id == idToChangeWith); // a child item that we will swap with
             // Choosing the row's own id from its swap list clears the swap instead of pointing the
             // row at itself.
-            var reselectTheSame = itemTracker.Equals(item); // the user wants to reselect the same item from start
+            var reselectTheSame = itemToChangeWith.Equals(item); // the user wants to reselect the same item from start
 
             // The previously chosen partner was locked when picked, so it is unlocked before the
             // swap is cleared or moved to another partner.
             if (item.SwapWith != null)
                 item.SwapWith.CanBeSelected = true; // the old partner is released to be selectable again
 
-            item.SwapWith = !reselectTheSame ? itemTracker : null;
+            item.SwapWith = !reselectTheSame ? itemToChangeWith : null;
 
             // A swap partner is unticked and locked so the same source cannot be both the
             // replacement and a separately added source.
             if (item.SwapWith != null)
             {
-                itemTracker.IsSelected = false;
-                itemTracker.CanBeSelected = false;
+                itemToChangeWith.IsSelected = false;
+                itemToChangeWith.CanBeSelected = false;
             }
 
             // SwapWith changed, so Ok and every row's swap entries must re-query CanExecute.
@@ -201,7 +201,7 @@ namespace Valsanix.Report.UI.ViewModels
             // Newly ticked sources are added to the report. Existing ones get their pending swap
             // copied over, and a null swap clears an earlier one. Unticked existing sources are
             // not removed here.
-            foreach (var reportDataSource in EditedReport.DataSources) // 1) swapping data sources -> copying from temp to actual
+            foreach (var reportDataSource in EditedReport.DataSources) // swapping data sources -> copying from temp to actual
             {
                 var existingSameDataSource = EditedReport.ReportInformation.ValsanixConnections.FirstOrDefault(c => c.Id == reportDataSource.Id);
 
