@@ -9,7 +9,6 @@ using Stimulsoft.Base.Drawing;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using Stimulsoft.Report.Print;
-using Valsanix.Report.Common.Exceptions;
 using Valsanix.Report.Common.Extentions;
 using Valsanix.Report.Common.Logger;
 using Valsanix.Report.Common.Serialisers;

@@ -25,7 +25,6 @@ using Valsanix.Report.UI.Events;
 using Valsanix.Report.UI.Services;
 using Valsanix.Report.UI.ViewModels.Base;
 using Valsanix.Report.UI.Views.Base;
-using Valsanix.Report.UI.Wrappers.Base;
 using Stimulsoft.Base.Services;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;

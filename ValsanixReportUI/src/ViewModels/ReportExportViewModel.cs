@@ -14,7 +14,6 @@ using Stimulsoft.Report.Export;
 using Stimulsoft.Report.Wpf;
 using Valsanix.Report.Common.Extentions;
 using Valsanix.Report.Common.Logger;
-using Valsanix.Report.Common.Models;
 using Valsanix.Report.Languages;
 using Valsanix.Report.ModelWrappers;
 using Valsanix.Report.ModelWrappers.Wrapper;

@@ -18,7 +18,6 @@ using Valsanix.Report.UI.Helpers.Printing;
 using Valsanix.Report.UI.Services;
 using Valsanix.Report.UI.ViewModels.Base;
 using Valsanix.Report.UI.Views.Base;
-using Valsanix.Report.UI.Wrappers.Base;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Wpf;
 
