@@ -267,9 +267,9 @@ namespace Valsanix.Report.UI.ViewModels
                 return;
             // An existing entry with the same Id is replaced, so re-saving a report does not
             // duplicate it.
-            var matchingreport = lib.ReportInformations.FirstOrDefault(r => r.Id == reportInformationFile.Id);
-            if (matchingreport != null)
-                lib.ReportInformations.Remove(matchingreport);
+            var matchingReport = lib.ReportInformations.FirstOrDefault(r => r.Id == reportInformationFile.Id);
+            if (matchingReport != null)
+                lib.ReportInformations.Remove(matchingReport);
             lib.ReportInformations.Add(new ReportInformationFileWrapper(reportInformationFile));
             // A new report may introduce a group, so that library's group filter is reconciled
             // before its changes are accepted.

@@ -116,8 +116,8 @@ namespace Valsanix.Report.UI.ViewModels
             NewMenuCommand = new DelegateCommand(OnNewMenuExecute, OnNewMenuCanExecute);
             OptionsCommand = new DelegateCommand(OnOptionExecute, null);
             DesignerOptionsCommand = new DelegateCommand(OnDesignerOptionsExecute, OnDesignerOptionsCanExecute);
-            DesignerReportSetupCommand = new DelegateCommand(OnDesigneReportSetupExecute, OnDesignerOptionsCanExecute);
-            DesignerReportCheckerCommand = new DelegateCommand(OnDesigneReportCheckerExecute, OnDesignerOptionsCanExecute);
+            DesignerReportSetupCommand = new DelegateCommand(OnDesignerReportSetupExecute, OnDesignerOptionsCanExecute);
+            DesignerReportCheckerCommand = new DelegateCommand(OnDesignerReportCheckerExecute, OnDesignerOptionsCanExecute);
             ViewLibraryCommand = new DelegateCommand(OnViewLibraryExecute, OnViewLibraryCanExecute);
             SaveCommand = new DelegateCommand(OnSaveReportExecute, OnSaveReportCanExecute);
             ImportCommand = new DelegateCommand(OnImportExecute, OnImportCanExecute);
@@ -276,12 +276,12 @@ namespace Valsanix.Report.UI.ViewModels
             MenuChange(SelectedMenu.Options);
         }
 
-        private void OnDesigneReportSetupExecute(object obj)
+        private void OnDesignerReportSetupExecute(object obj)
         {
             MenuChange(SelectedMenu.DesignerReportSetup);
         }
 
-        private void OnDesigneReportCheckerExecute(object obj)
+        private void OnDesignerReportCheckerExecute(object obj)
         {
             MenuChange(SelectedMenu.DesignerReportChecker);
         }

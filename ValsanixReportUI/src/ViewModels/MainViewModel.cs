@@ -34,7 +34,7 @@ namespace Valsanix.Report.UI.ViewModels
         private readonly IIocService _iocService;
         private readonly ILogger _log;
         private IView _currentTransitionControl;
-        private IView _previouseLoadedControl;
+        private IView _previousLoadedControl;
 
         private string _title;
         private string _toastMessage;
@@ -126,7 +126,7 @@ namespace Valsanix.Report.UI.ViewModels
             if (optionsDataService.IsNew || configurationDataFileService.Configuration.ShowWizard)
                 ShowWizard();
             else
-                ShowMainNenu();
+                ShowMainMenu();
         }
 
         /// <summary>
@@ -179,16 +179,16 @@ namespace Valsanix.Report.UI.ViewModels
         public void OnClosing(CancelEventArgs e)
         {
             //Saving Current Report
-            var opennedDataContext = _previouseLoadedControl?.DataContext as ISave;
-            if (opennedDataContext != null && opennedDataContext.NeedSaving)
-                opennedDataContext.Save();
+            var openedDataContext = _previousLoadedControl?.DataContext as ISave;
+            if (openedDataContext != null && openedDataContext.NeedSaving)
+                openedDataContext.Save();
 
-            opennedDataContext = CurrentTransitionControl?.DataContext as ISave;
-            if (opennedDataContext != null && opennedDataContext.NeedSaving)
-                opennedDataContext.Save();
+            openedDataContext = CurrentTransitionControl?.DataContext as ISave;
+            if (openedDataContext != null && openedDataContext.NeedSaving)
+                openedDataContext.Save();
 
             //Dispose current Control
-            (_previouseLoadedControl as IDisposable ?? _previouseLoadedControl?.DataContext as IDisposable)?.Dispose();
+            (_previousLoadedControl as IDisposable ?? _previousLoadedControl?.DataContext as IDisposable)?.Dispose();
             (CurrentTransitionControl as IDisposable ?? CurrentTransitionControl?.DataContext as IDisposable)?.Dispose();
 
             _log.Info("Closing Application");
@@ -201,7 +201,7 @@ namespace Valsanix.Report.UI.ViewModels
 
         private void OnOpenMenuExecute(object obj)
         {
-            ShowMainNenu();
+            ShowMainMenu();
         }
 
         private void OnPreviewReport(ReportInformationFile reportInformation)
@@ -236,9 +236,9 @@ namespace Valsanix.Report.UI.ViewModels
             var oldControl = CurrentTransitionControl;
 
             if (CurrentTransitionControl is IUcMainMenu)
-                CurrentTransitionControl = _previouseLoadedControl;
+                CurrentTransitionControl = _previousLoadedControl;
 
-            _previouseLoadedControl = oldControl;
+            _previousLoadedControl = oldControl;
         }
 
         /// <summary>
@@ -247,8 +247,8 @@ namespace Valsanix.Report.UI.ViewModels
         /// </summary>
         private void OnWizardClose(bool arg)
         {
-            ShowMainNenu();
-            _previouseLoadedControl = null;
+            ShowMainMenu();
+            _previousLoadedControl = null;
         }
 
         private void OnUnloadReportControls(List<Guid> ids)
@@ -259,18 +259,18 @@ namespace Valsanix.Report.UI.ViewModels
                 return;
 
             //Save the previous control to avoid try to load it later
-            var opennedDataContext = _previouseLoadedControl?.DataContext as ISave;
-            if (opennedDataContext != null && opennedDataContext.NeedSaving)
-                opennedDataContext.Save();
+            var openedDataContext = _previousLoadedControl?.DataContext as ISave;
+            if (openedDataContext != null && openedDataContext.NeedSaving)
+                openedDataContext.Save();
 
             //Dispose previous Control
-            (_previouseLoadedControl as IDisposable ?? _previouseLoadedControl?.DataContext as IDisposable)?.Dispose();
+            (_previousLoadedControl as IDisposable ?? _previousLoadedControl?.DataContext as IDisposable)?.Dispose();
 
             // The previous slot and the loaded report are cleared only for a viewer or designer;
             // subscribers get null and the title falls back to the bare application name.
-            if (_previouseLoadedControl is IUStimulsoftReport)
+            if (_previousLoadedControl is IUStimulsoftReport)
             {
-                _previouseLoadedControl = null;
+                _previousLoadedControl = null;
                 _currentLoadedReportInformationFile = null;
                 _eventAggregator.GetEvent<LoadReportInfoChanged>().Publish(_currentLoadedReportInformationFile);
                 OnMainTitleChanged("");
@@ -289,26 +289,26 @@ namespace Valsanix.Report.UI.ViewModels
             if (CurrentTransitionControl is T)
                 return;
 
-            var opennedDataContext = _previouseLoadedControl?.DataContext as ISave;
-            if (opennedDataContext != null && opennedDataContext.NeedSaving)
-                opennedDataContext.Save();
+            var openedDataContext = _previousLoadedControl?.DataContext as ISave;
+            if (openedDataContext != null && openedDataContext.NeedSaving)
+                openedDataContext.Save();
 
             // A previous control that is disposable, or whose view model is, is never reused: it is
             // disposed and cleared, so a fresh view is resolved below. Only a control with nothing
             // to dispose is recycled.
-            T control = _previouseLoadedControl as T;
-            var disposable = _previouseLoadedControl as IDisposable ?? _previouseLoadedControl?.DataContext as IDisposable;
+            T control = _previousLoadedControl as T;
+            var disposable = _previousLoadedControl as IDisposable ?? _previousLoadedControl?.DataContext as IDisposable;
             if (disposable != null)
             {
                 disposable.Dispose();
                 control = null;
-                _previouseLoadedControl = null;
+                _previousLoadedControl = null;
             }
 
 
             // The outgoing control becomes the previous one, so the menu can later switch back to
             // it and closing can still save it.
-            _previouseLoadedControl = CurrentTransitionControl;
+            _previousLoadedControl = CurrentTransitionControl;
 
 
 
@@ -326,7 +326,7 @@ namespace Valsanix.Report.UI.ViewModels
             _log.Debug($"Loading {control.GetType().Name}");
         }
 
-        private void ShowMainNenu()
+        private void ShowMainMenu()
         {
             // Already on the menu: re-entering would overwrite the previous control with the menu
             // itself and lose the way back to the report.
@@ -336,8 +336,8 @@ namespace Valsanix.Report.UI.ViewModels
             IMainMenuViewModel viewModel;
             // A menu kept as previous control is reused with its existing view model; this read
             // must happen before the previous slot is overwritten on the next line.
-            IUcMainMenu control = _previouseLoadedControl as IUcMainMenu;
-            _previouseLoadedControl = CurrentTransitionControl;
+            IUcMainMenu control = _previousLoadedControl as IUcMainMenu;
+            _previousLoadedControl = CurrentTransitionControl;
             if (control != null)
                 viewModel = (IMainMenuViewModel)control.DataContext;
             else
@@ -348,9 +348,9 @@ namespace Valsanix.Report.UI.ViewModels
 
             // The flags describe the control the menu now covers, so the menu can offer saving or
             // returning to the designer.
-            var opennedDataContext = _previouseLoadedControl?.DataContext as ISave;
-            viewModel.ReportNeedSaving = opennedDataContext != null && opennedDataContext.NeedSaving;
-            viewModel.IsDesignerOpened = _previouseLoadedControl is IUcStimulsoftReportDesigner;
+            var openedDataContext = _previousLoadedControl?.DataContext as ISave;
+            viewModel.ReportNeedSaving = openedDataContext != null && openedDataContext.NeedSaving;
+            viewModel.IsDesignerOpened = _previousLoadedControl is IUcStimulsoftReportDesigner;
 
             control.DataContext = viewModel;
             CurrentTransitionControl = control;

@@ -169,7 +169,7 @@ namespace Valsanix.Report.UI.ViewModels
             CurrentWizardControl.DataContext = Options;
             _pageIndex = 1;
             // This runs last, after Options is built, because it adds to Options' connection list.
-            CreateDefautConnections();
+            CreateDefaultConnections();
         }
 
         private bool OnCloseWizardCommandCanExecute(object arg)
@@ -527,7 +527,7 @@ namespace Valsanix.Report.UI.ViewModels
                 Options.ColorSchemeOptions.SelectedTheme = (ThemeColorDataWrapper) value;
 
         }
-        private void CreateDefautConnections()
+        private void CreateDefaultConnections()
         {
             // Defaults are seeded only when no connections exist yet. If the registry gives no
             // server name, nothing is added.
