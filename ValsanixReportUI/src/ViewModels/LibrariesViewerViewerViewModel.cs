@@ -111,7 +111,7 @@ namespace Valsanix.Report.UI.ViewModels
         #endregion
 
 
-        #region Contructors
+        #region Constructors
 
         public LibrariesViewerViewerViewModel(IEventAggregator eventAggregator, IDialogService dialogService, ILibraryFileDataService libraryDataService, IReportManipulationService reportManipulationService, IOptionsDataService optionsDataService, ILogger log)
         {

@@ -27,7 +27,7 @@ namespace Valsanix.Report.UI.ViewModels
     /// </summary>
     public class MainMenuViewModel : Valsanix.Report.ModelWrappers.Wrapper.Base.Observable, IMainMenuViewModel
     {
-        #region Declerations
+        #region Declarations
 
         /// <summary>
         /// The event aggregrator that allows us to handle pub/sub events.
@@ -160,7 +160,7 @@ namespace Valsanix.Report.UI.ViewModels
             switch (selectedMenu)
             {
                 case SelectedMenu.Library:
-                    ShowLibrarymanager();
+                    ShowLibraryManager();
                     break;
                 case SelectedMenu.NewReport:
                     ShowNewReport();
@@ -380,7 +380,7 @@ namespace Valsanix.Report.UI.ViewModels
         /// <summary>
         /// Shows the libary screen.
         /// </summary>
-        private void ShowLibrarymanager()
+        private void ShowLibraryManager()
         {
             // The library screen is the only cached screen. It is marked open before the cache
             // lookup, so it is flagged open whether the view is reused or newly built.
